@@ -1,0 +1,28 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace PeldaRix.Driver.Droid
+{
+    public class BasePickerRenderer : PickerRenderer
+    {
+
+        public BasePickerRenderer() : base(MainActivity.TkAppContext) 
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
+        {
+            // Base must run first so that Control exists.
+            base.OnElementChanged(e);
+            if (Control != null)
+                Control.SetBackgroundColor(Element.BackgroundColor.ToAndroid());
+        }
+    }
+    }

@@ -1,0 +1,82 @@
+using Android.App;
+using Android.Content.PM;
+using Android.Runtime;
+using Android.Views;
+using Android.OS;
+using Android.Content;
+
+using Plugin.CurrentActivity;
+using Plugin.Permissions;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using PeldaRix.Services;
+
+
+namespace PeldaRix.Driver.Droid
+{
+    /// <summary>
+    /// Rotation and screen-size changes do not recreate the activity, and SingleTop reuses the
+    /// instance already on top.
+    /// </summary>
+    [Activity(Label = "Solvavan Chauffeurs", Icon = "@mipmap/icon_launcher", RoundIcon = "@mipmap/icon_launcher_round", Theme = "@style/MainTheme"
+        , ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, LaunchMode = LaunchMode.SingleTop)]
+    public class MainActivity : FormsAppCompatActivity
+    {
+        internal static readonly string CHANNEL_ID = "solvavan_driver_notification_channel";
+        internal static readonly string CHANNEL_ID_RECEIVINGHAIL = "solvavan_driver_notification_channel_ReceivingHail";
+
+        internal static readonly int NOTIFICATION_ID = 100;
+
+        public static Android.Content.Context TkAppContext { get; private set; }
+
+        private static bool _allowPressBack = true;
+
+        protected override void OnCreate( Bundle bundle)
+        {
+            // These registrations run before LoadApplication creates AppRoot.
+            TkCtx.InjectModule(typeof(IPlatformCommonService), typeof(PlatformCommonService));
+            TkCtx.InjectModule(typeof(IDriverPositionService), typeof(PositionService));
+            TkCtx.InjectModule(typeof(IToastMessageService), typeof(ToastMessageService));
+
+            base.OnCreate(bundle);
+
+            RequestedOrientation = ScreenOrientation.SensorPortrait;
+
+            Window.AddFlags(WindowManagerFlags.KeepScreenOn);
+
+            // Forms must be initialised before the maps and before LoadApplication.
+            global::Xamarin.Forms.Forms.Init(this, bundle);
+            Xamarin.FormsMaps.Init(this, bundle);
+
+            CrossCurrentActivity.Current.Init(this, bundle);
+            Xamarin.Essentials.Platform.Init(this, bundle);
+
+            TkEvents.AllowGoBackEvent += TkEvents_AllowGoBackEvent;
+
+            TkAppContext = this;
+            LoadApplication(new AppRoot());
+        }
+        
+        /// <summary>
+        /// Both permission libraries receive the result so that requests made through either of
+        /// them can complete.
+        /// </summary>
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        {
+            Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+        }
+        private void TkEvents_AllowGoBackEvent(bool authorize)
+        {
+            _allowPressBack = authorize;
+        }
+        public override void OnBackPressed()
+        {
+            // Back presses are swallowed while the latest AllowGoBackEvent passed false. The flag
+            // is static and starts true, so it outlasts any single activity instance.
+            if (_allowPressBack == false) return;
+            base.OnBackPressed();
+        }
+    }
+}

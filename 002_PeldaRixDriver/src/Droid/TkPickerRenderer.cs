@@ -1,0 +1,47 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using PeldaRix.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+
+namespace PeldaRix.Driver.Droid
+{
+    public class TkPickerRenderer : BasePickerRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
+        {
+            // The base class applies the background colour first.
+            base.OnElementChanged(e);
+
+            if (Control != null)
+            {
+                // The cast assumes this renderer is only registered for TkPicker.
+                TkPicker entry = (TkPicker)Element;
+
+                switch (entry.TextAlignment)
+                {
+                    case CustomTextAlignment.Center:
+                        Control.Gravity = GravityFlags.CenterHorizontal | GravityFlags.CenterVertical;
+                        break;
+                    case CustomTextAlignment.Right:
+                        // Right is rendered as horizontally centred, the same mapping as
+                        // TkEntryRendrer.
+                        Control.Gravity = GravityFlags.CenterHorizontal;
+                        break;
+
+                    case CustomTextAlignment.Left:
+                        Control.Gravity = GravityFlags.CenterVertical;
+                        break;
+
+                }
+                // Applied after alignment and whatever the alignment value is.
+                Control.SetHintTextColor(entry.PlaceholderColor.ToAndroid());
+            }
+        }
+    }
+}
