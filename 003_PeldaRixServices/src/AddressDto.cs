@@ -1,3 +1,4 @@
+using System.Linq;
 using Realms;
 using System.Runtime.Serialization;
 
@@ -61,6 +62,12 @@ namespace PeldaRix.Services
                 Longitude = Longitude,
             };
         }
+
+        /// <summary>
+        /// The address on one line: number and street, then zip code and city.
+        /// </summary>
+        public string ToOneLine() =>
+            string.Join(", ", new[] { (StreetNumber + " " + Street).Trim(), (ZipCode + " " + City).Trim() }.Where(s => s.Length > 0));
 
         /// <summary>
         /// Kept with Preserve so the linker does not strip the constructor Realm needs.

@@ -7,6 +7,8 @@ namespace PeldaRix.Services
     {
         Center,
         CenterHorizontal,
-        CenterVertical
+        CenterVertical,
+        Left,
+        Right
     }
 }

@@ -135,7 +135,8 @@ namespace PeldaRix.Services
                 user.PaymentDocumentsUploaded = data.Basics.PaymentDocumentsUploaded;
                 user.TotalHailHistory = data.Basics.TotalHailHistory;
 
-                if (data.Paperwork != null) _ = TkCtx.Db.Add(data.Paperwork, update: true);
+                // DriverPaperworkDto has no primary key: the single row is replaced, as Paperwork does.
+                if (data.Paperwork != null) { TkCtx.Db.RemoveAll(nameof(DriverPaperworkDto)); _ = TkCtx.Db.Add(data.Paperwork); }
                 if (data.Vehicle != null && !string.IsNullOrEmpty(data.Vehicle.VehicleId)) _ = TkCtx.Db.Add(data.Vehicle, update: true);
 
                 // These loops assume the server always sends the schedule and document lists, even
