@@ -6,13 +6,18 @@ using Xamarin.Forms.Xaml;
 
 namespace PeldaRix.Driver
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AccountPage : ContentPage
 	{
-		public AccountPage()
-		{
-			InitializeComponent();
-		}
+		private ExpandableView BasicView, DriverView, ADSView, VehicleView, SchedulesView, JustificatoryView;
+		private Label CompteValidationLabel;
+
+		// Each section's body comes from the factory the other pieces of this class hold.
+		private object LoadBasicInfoView() => CreateContactTemplate().CreateContent();
+		private object LoadDriverInfoView() => CreateIdentityTemplate().CreateContent();
+		private object LoadADSInfoView() => CreateAdsLicenceView();
+		private object LoadVehicleInfoView() => LoadVehicleDataTemplate();
+		private object LoadSchedulesView() => CreateStartSchedulesTemplate().CreateContent();
+		private object LoadJustificatoryView() => LoadDataTemplate();
 
 		private void InitializeComponent()
 		{

@@ -1,16 +1,10 @@
-using PeldaRix.HttpServices.Request.Driver;
-using PeldaRix.Services.HttpServices.Driver;
-using PeldaRix.Services.Tools.DataSources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using PeldaRix.Services.DataClasses;
 using Realms;
-using PeldaRix.Services.Tools.Permissions;
 
 namespace PeldaRix.Driver
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccountPage : ContentPage
     {
         /// <summary>

@@ -3,14 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace PeldaRix.Driver
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccountPage : ContentPage
     {
-        public AccountPage ()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateAdsLicenceTemplate()
         {
             return new DataTemplate(CreateAdsLicenceView);
@@ -44,7 +38,7 @@ namespace PeldaRix.Driver
             {
                 StyleId = "adsInseeEntry",
                 Placeholder = "Ville d'attribution ADS",
-                HeightRequest = EntryHeight()
+                HeightRequest = EntryHeight
             };
             adsInseeEntry.SetBinding(Entry.TextProperty, "ADSInsee");
             // Focusing the city entry runs OpenCitySelectionCommand, resolved from the item's
@@ -61,7 +55,7 @@ namespace PeldaRix.Driver
             {
                 Placeholder = "Numéro ADS",
                 Keyboard = Keyboard.Numeric,
-                HeightRequest = EntryHeight()
+                HeightRequest = EntryHeight
             };
             adsNumberEntry.SetBinding(Entry.TextProperty, "ADSNumber");
             stack.Children.Add(adsNumberEntry);
@@ -71,7 +65,7 @@ namespace PeldaRix.Driver
             var ownerNameEntry = new TkEntry
             {
                 Placeholder = "Nom du propriétaire",
-                HeightRequest = EntryHeight()
+                HeightRequest = EntryHeight
             };
             ownerNameEntry.SetBinding(Entry.TextProperty, "LicenceOwnerName");
             stack.Children.Add(ownerNameEntry);
@@ -87,14 +81,6 @@ namespace PeldaRix.Driver
 
             frame.Content = stack;
             return frame;
-        }
-
-        /// <summary>
-        /// Gives 40 on iOS and Android and 0 on every other platform.
-        /// </summary>
-        private static double EntryHeight()
-        {
-            return Device.RuntimePlatform == Device.iOS || Device.RuntimePlatform == Device.Android ? 40d : 0d;
         }
     }
 }

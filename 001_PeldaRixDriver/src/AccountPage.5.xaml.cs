@@ -1,12 +1,10 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PeldaRix.Services.Dependencies;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
 
 namespace PeldaRix.Driver
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccountPage : ContentPage
     {
         #region FIELDS

@@ -1,18 +1,10 @@
-using PeldaRix.Driver.ViewModels.Account;
-using PeldaRix.Services.ButlerServices.Events;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PeldaRix.Driver
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccountPage : ContentPage
     {
-        public AccountPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one framed list whose rows come from the bound StartSchedules collection, one row
         /// per weekday.
@@ -118,20 +110,6 @@ namespace PeldaRix.Driver
                 rowLayout.Children.Add(timeLayout);
                 return rowLayout;
             });
-        }
-
-        /// <summary>
-        /// Looks in the page's own resources first, then falls back to the application's. If the
-        /// key is in neither, the application indexer lookup throws instead of returning null.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -29,6 +29,8 @@ namespace PeldaRix.Driver
 
         public AppRoot()
         {
+            // Only the colour that pages read from the application; the styles stay page by page.
+            Resources.Add("MainTextColor", new SolvavanStyles()["MainTextColor"]);
             BindingContext = new AppRootVm(this);
         }
 

@@ -37,15 +37,15 @@ namespace PeldaRix.Driver
         {
             await TkCtx.CommonService.Logout();
             TkPage.SetMasterAndDetailPage(
-                new Page(),
+                new Page() { Title = "Menu" },
                 new LoginPage01Phone(),
-                overridePrevious: true);
+                isNavigable: true);
         }
 
         private void OnSetLoadingPage()
         {
             TkPage.SetDetailPage(new LoadingPage(),
-                hidePreviousNavPage: false);
+                isNavigable: false);
         }
 
         private async void OnPopDriverHail(string hailId)
@@ -121,7 +121,7 @@ namespace PeldaRix.Driver
                     TkPage.SetMasterAndDetailPage(
                         new MenuPage() { Title = "Menu" },
                         detailPage,
-                        pageHasMenu: true, overridePrevious: true);
+                        isNavigable: true, enableMaster: true);
 
                     var status = DriverStatusDto.GetDbStatus();
                     // Same rule as on resume: a pending push is handled only off-ride, and on a
@@ -149,7 +149,7 @@ namespace PeldaRix.Driver
 
 
                 //LoginPage
-                TkPage.SetDetailPage(new LoginPage01Phone());
+                TkPage.SetDetailPage(new LoginPage01Phone(), isNavigable: true);
             });
         }
 
@@ -193,7 +193,7 @@ namespace PeldaRix.Driver
                         await TkPage.Navigation.PopToRootAsync();
                         await TkPage.Navigation.PushAsync(new Hail01Received(status.ActiveHailId));
                         break;
-                    case HailAndRideSteps.HailConfirmed:
+                    case HailAndRideSteps.HailCustomerConfirm:
                         if (stackList.Last() is Hail02CustomerConfirm)
                         {
                             return;
@@ -201,7 +201,7 @@ namespace PeldaRix.Driver
                         await TkPage.Navigation.PopToRootAsync();
                         await TkPage.Navigation.PushAsync(new Hail02CustomerConfirm(status.ActiveHailId));
                         break;
-                    case HailAndRideSteps.ArrivedNearPickup:
+                    case HailAndRideSteps.HailIncoming:
                         if (stackList.Last() is Hail03Incoming)
                         {
                             return;
@@ -209,11 +209,11 @@ namespace PeldaRix.Driver
                         await TkPage.Navigation.PopToRootAsync();
                         await TkPage.Navigation.PushAsync(new Hail03Incoming(status.ActiveHailId));
                         break;
-                    case HailAndRideSteps.HailUserCanceled:
-                    case HailAndRideSteps.HailTimedOut:
+                    case HailAndRideSteps.HailTravellerCanceled:
+                    case HailAndRideSteps.HailTravellerTimeout:
                         //Last hail has been stopped, we send to last page if need be
                         var hail = TkCtx.Db.Find<HailDto>(status.ActiveHailId);
-                        if (step == HailAndRideSteps.HailUserCanceled)
+                        if (step == HailAndRideSteps.HailTravellerCanceled)
                         {
                             if (stackList.Last() is Hail03TravellerCanceled)
                             {
@@ -222,7 +222,7 @@ namespace PeldaRix.Driver
                             await TkPage.Navigation.PopToRootAsync();
                             await TkPage.Navigation.PushAsync(new Hail03TravellerCanceled(hail.Provider != "LeTaxi"));
                         }
-                        if (step == HailAndRideSteps.HailTimedOut)
+                        if (step == HailAndRideSteps.HailTravellerTimeout)
                         {
                             if (stackList.Last() is Hail03TravellerTimeout)
                             {
@@ -232,7 +232,7 @@ namespace PeldaRix.Driver
                             await TkPage.Navigation.PushAsync(new Hail03TravellerTimeout(hail.Provider != "LeTaxi"));
                         }
                         break;
-                    case HailAndRideSteps.PickupError:
+                    case HailAndRideSteps.HailTravellerProblem:
                         if (stackList.Last() is Hail04TravellerProblem)
                         {
                             return;
@@ -248,7 +248,7 @@ namespace PeldaRix.Driver
                         await TkPage.Navigation.PopToRootAsync();
                         await TkPage.Navigation.PushAsync(new Ride01Ongoing(status.ActiveRideId));
                         break;
-                    case HailAndRideSteps.ArrivedNearDropoff:
+                    case HailAndRideSteps.RideOutboarding:
                         if (stackList.Last() is Ride02Outboarding)
                         {
                             return;
@@ -256,7 +256,7 @@ namespace PeldaRix.Driver
                         await TkPage.Navigation.PopToRootAsync();
                         await TkPage.Navigation.PushAsync(new Ride02Outboarding(status.ActiveRideId));
                         break;
-                    case HailAndRideSteps.RideCompleted:
+                    case HailAndRideSteps.RideNotation:
                         if (stackList.Last() is Ride03Notation)
                         {
                             return;

@@ -39,7 +39,7 @@ namespace PeldaRix.Driver
         {
             // Only the Expanded status acts, so the collapses made below do not collapse anything
             // further.
-            if (e.Status == ExpandableViewStatus.Expanded)
+            if (e.Status == ExpandStatus.Expanded)
             {
                 AssociatedObject
                     .Children

@@ -77,7 +77,7 @@ namespace PeldaRix.Driver
             SetDriverResponse("AcceptedTaxi");
             var hail = await TkCtx.HailService.GetHail(_hailId);
             TkCtx.Db.Write(() => TkCtx.Db.Add(hail, true));
-            DriverStatusDto.SetTunnel(HailAndRideSteps.TaxiAccepted);
+            DriverStatusDto.SetTunnel(HailAndRideSteps.HailCustomerConfirm);
             await TkPage.Navigation.PushAsync(new Hail02CustomerConfirm(_hailId));
         });
 
@@ -120,11 +120,11 @@ namespace PeldaRix.Driver
         {
             var status = DriverStatusDto.GetDbStatus();
 
-            if (status.HailOrRideStep == HailAndRideSteps.CustomerAccepted.ToString()
-                || status.HailOrRideStep == HailAndRideSteps.ReturnStart.ToString()
-                || status.HailOrRideStep == HailAndRideSteps.CancelCompleteDriver.ToString()
-                || status.HailOrRideStep == HailAndRideSteps.TripCompleteDriver.ToString()
-                || status.HailOrRideStep == HailAndRideSteps.TripCompleteDriverLear.ToString())
+            if (status.HailOrRideStep == HailAndRideSteps.HailIncoming.ToString()
+                || status.HailOrRideStep == HailAndRideSteps.RideOngoing.ToString()
+                || status.HailOrRideStep == HailAndRideSteps.HailTravellerCanceled.ToString()
+                || status.HailOrRideStep == HailAndRideSteps.RideOutboarding.ToString()
+                || status.HailOrRideStep == HailAndRideSteps.RideNotation.ToString())
             {
                 StopTimer();
                 return;

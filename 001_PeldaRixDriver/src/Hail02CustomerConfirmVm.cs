@@ -72,12 +72,12 @@ namespace PeldaRix.Driver
 
                 if (hail.Status == "accepted_by_customer")
                 {
-                    DriverStatusDto.SetTunnel(HailAndRideSteps.CustomerAccepted);
+                    DriverStatusDto.SetTunnel(HailAndRideSteps.HailIncoming);
                     await TkPage.Navigation.PushAsync(new Hail03Incoming(_hailId));
                 }
                 else if (hail.Status == "declined_by_customer")
                 {
-                    DriverStatusDto.SetTunnel(HailAndRideSteps.CustomerDeclined);
+                    DriverStatusDto.SetTunnel(HailAndRideSteps.HailTravellerCanceled);
                     await TkPage.Navigation.PushAsync(new Hail03TravellerCanceled(hail.Provider != "LeTaxi"));
                 }
                 else if (hail.Status == "timeout_customer")
@@ -97,7 +97,7 @@ namespace PeldaRix.Driver
             // Reads the stored copy, which only supplies the provider for choosing the screen
             // colour.
             var hail = TkCtx.Db.Find<HailDto>(_hailId);
-            DriverStatusDto.SetTunnel(HailAndRideSteps.CustomerTimeout);
+            DriverStatusDto.SetTunnel(HailAndRideSteps.HailTravellerTimeout);
             await TkPage.Navigation.PushAsync(new Hail03TravellerTimeout(hail.Provider != "LeTaxi"));
         }
 

@@ -112,7 +112,7 @@ namespace PeldaRix.Driver
                 LoaderView.Pop();
                 var rideId = await TkCtx.HailService.DeclareCustomerOnBoard(_hailId);
                 // Recorded before navigating, with the ride id returned by the service.
-                DriverStatusDto.SetTunnel(HailAndRideSteps.IncomingDeclareOnBoard, rideId);
+                DriverStatusDto.SetTunnel(HailAndRideSteps.RideOngoing, rideId);
                 await TkPage.Navigation.PushAsync(new Ride01Ongoing(rideId));
             });
 
@@ -149,7 +149,7 @@ namespace PeldaRix.Driver
                     _timer.Dispose();
                     _stopTimer = true;
 
-                    DriverStatusDto.SetTunnel(HailAndRideSteps.IncomingCanceled);
+                    DriverStatusDto.SetTunnel(HailAndRideSteps.HailTravellerCanceled);
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         // The flag tells the cancel screen whether the ride came from a provider

@@ -1,5 +1,4 @@
 using System;
-using PeldaRix.Datas;
 using PeldaRix.Services;
 using Xamarin.Forms;
 

@@ -56,7 +56,7 @@ namespace PeldaRix.Driver
                 // card rides get their end time and are closed here, then go straight to rating.
                 if (ride.PayMethodCode == "InApp")
                 {
-                    DriverStatusDto.SetTunnel(HailAndRideSteps.AvalaibleInProgress);
+                    DriverStatusDto.SetTunnel(HailAndRideSteps.RideOutboarding);
                     await TkPage.Navigation.PushAsync(new Ride02Outboarding(_rideId), true);
                 } else
                 {
@@ -66,7 +66,7 @@ namespace PeldaRix.Driver
                     });
 
                     TkCtx.RideService.DriverCloseRide(ride);
-                    DriverStatusDto.SetTunnel(HailAndRideSteps.RideClosed);
+                    DriverStatusDto.SetTunnel(HailAndRideSteps.RideNotation);
                     await TkPage.Navigation.PushAsync(new Ride03Notation(_rideId), true);
                 }
                 LoaderView.Dismiss();
@@ -133,7 +133,7 @@ namespace PeldaRix.Driver
                     });
 
                     await TkPage.DisplayAlert("Annulation", "Le client à annulé la course.", "OK");
-                    DriverStatusDto.SetTunnel(HailAndRideSteps.RideClosed);
+                    DriverStatusDto.SetTunnel(HailAndRideSteps.RideNotation);
                     LoaderView.Dismiss();
                     await TkPage.Navigation.PushAsync(new Ride03Notation(_rideId), true);
                 }

@@ -292,7 +292,7 @@ namespace PeldaRix.Driver
                     TkCtx.RideService.DriverCloseRide(ride);
                     // The tunnel step is set to RideFeedBack before navigating, so the stored step
                     // already points to rating.
-                    DriverStatusDto.SetTunnel(HailAndRideSteps.RideFeedBack);
+                    DriverStatusDto.SetTunnel(HailAndRideSteps.RideNotation);
 
                     Device.BeginInvokeOnMainThread(async () =>
                     {
@@ -348,7 +348,7 @@ namespace PeldaRix.Driver
 
                    await TkPage.DisplayAlert("Annulation", "Le client à annulé la course.", "OK");
 
-                   DriverStatusDto.SetTunnel(HailAndRideSteps.RideFeedBack);
+                   DriverStatusDto.SetTunnel(HailAndRideSteps.RideNotation);
                    LoaderView.Dismiss();
                    await TkPage.Navigation.PushAsync(new Ride03Notation(_rideId), true);
                    return;

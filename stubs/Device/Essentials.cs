@@ -1,6 +1,7 @@
 // Stand-in for the device part of Xamarin.Essentials (the served package's netstandard build only throws):
 // - Connectivity: this machine's real network state (a non-loopback interface up = Internet), unless the file named by
-//   PELDARIX_NETWORK_FILE holds a NetworkAccess name (e.g. None); checked every second, changes raise ConnectivityChanged.
+//   PELDARIX_NETWORK_FILE holds a NetworkAccess name (e.g. None); checked every second, changes raise ConnectivityChanged
+//   on the main thread.
 // - Geolocation: the position in PELDARIX_GPS ("latitude,longitude[,accuracy]", default 48.8566,2.3522,10); "off" is a
 //   GPS switched off (FeatureNotEnabledException).
 // - Launcher: writes the opened URI to the screen.
@@ -37,7 +38,8 @@ namespace Xamarin.Essentials
             NetworkAccess now = Read();
             if (now == _last) return;
             _last = now;
-            ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(now));
+            // Android raises it on the main thread.
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(now)));
         }, null, 1000, 1000);
 
         public static NetworkAccess NetworkAccess => Read();
