@@ -7,6 +7,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.DatePicker), typeof(PeldaRix.Driver.Droid.BaseDatePickerRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class BaseDatePickerRenderer : DatePickerRenderer

@@ -8,6 +8,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(PeldaRix.Driver.Droid.BaseEntryRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class BaseEntryRenderer : EntryRenderer

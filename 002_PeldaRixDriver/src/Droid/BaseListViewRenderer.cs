@@ -7,6 +7,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ListView), typeof(PeldaRix.Driver.Droid.BaseListViewRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class BaseListViewRenderer : ListViewRenderer

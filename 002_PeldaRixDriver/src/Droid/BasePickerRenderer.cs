@@ -8,6 +8,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Picker), typeof(PeldaRix.Driver.Droid.BasePickerRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class BasePickerRenderer : PickerRenderer

@@ -6,6 +6,7 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TimePicker), typeof(PeldaRix.Driver.Droid.BaseTimePickerRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class BaseTimePickerRenderer : TimePickerRenderer

@@ -4,6 +4,7 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PeldaRix.Driver.TkBorderLayout), typeof(PeldaRix.Driver.Droid.BorderLayoutRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class BorderLayoutRenderer : VisualElementRenderer<TkBorderLayout>

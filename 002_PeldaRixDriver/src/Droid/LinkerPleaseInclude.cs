@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Webkit;
 using Firebase.Iid;
 using Microsoft.WindowsAzure.MobileServices;
-using PeldaRix.Driver.Droid.UI.Tabs;
 using PeldaRix.Services;
 using Plugin.CurrentActivity;
 using Plugin.Permissions;

@@ -10,6 +10,7 @@ using Plugin.Permissions;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using PeldaRix.Services;
+using PeldaRix.Driver.Services;
 
 
 namespace PeldaRix.Driver.Droid
@@ -33,6 +34,9 @@ namespace PeldaRix.Driver.Droid
 
         protected override void OnCreate( Bundle bundle)
         {
+            // The Realm schema is registered before anything opens the database.
+            RealmModuleInitializer.Initialize();
+
             // These registrations run before LoadApplication creates AppRoot.
             TkCtx.InjectModule(typeof(IPlatformCommonService), typeof(PlatformCommonService));
             TkCtx.InjectModule(typeof(IDriverPositionService), typeof(PositionService));

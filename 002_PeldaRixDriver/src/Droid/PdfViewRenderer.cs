@@ -8,6 +8,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PeldaRix.Driver.TkPdfView), typeof(PeldaRix.Driver.Droid.PdfViewRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class PdfViewRenderer : WebViewRenderer

@@ -8,6 +8,7 @@ using PeldaRix.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PeldaRix.Driver.TkEditor), typeof(PeldaRix.Driver.Droid.TkEditorRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class TkEditorRenderer : EditorRenderer

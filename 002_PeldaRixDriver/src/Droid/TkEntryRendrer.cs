@@ -8,6 +8,7 @@ using PeldaRix.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PeldaRix.Driver.TkEntry), typeof(PeldaRix.Driver.Droid.TkEntryRendrer))]
 namespace PeldaRix.Driver.Droid
 {
     public class TkEntryRendrer : BaseEntryRenderer

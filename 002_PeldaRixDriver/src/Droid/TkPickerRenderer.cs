@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PeldaRix.Driver.TkPicker), typeof(PeldaRix.Driver.Droid.TkPickerRenderer))]
 namespace PeldaRix.Driver.Droid
 {
     public class TkPickerRenderer : BasePickerRenderer
