@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using PeldaRix.Services;
 using Xunit;
@@ -13,22 +12,13 @@ namespace PeldaRix.Tests
     /// </summary>
     public class ServicesRulesTests
     {
-        private class TestPlatform : BasePlatformCommonService
-        {
-            public override string GetDeviceUniqueId() => "device-from-platform";
-            public override string GetSystemType() => "Driver";
-        }
-
         private interface INeverMapped
         {
         }
 
         static ServicesRulesTests()
         {
-            Environment.SetEnvironmentVariable("PELDARIX_DATA", Path.Combine(Path.GetTempPath(), "peldarix-rules-" + Guid.NewGuid()));
-            Environment.SetEnvironmentVariable("PELDARIX_API_URL", "http://127.0.0.1:9/");
-            typeof(TkCtx).Assembly.GetType("RealmModuleInitializer").GetMethod("Initialize").Invoke(null, null);
-            TkCtx.InjectModule(typeof(IPlatformCommonService), typeof(TestPlatform));
+            InProcess.Init();
         }
 
         [Fact]
@@ -78,7 +68,7 @@ namespace PeldaRix.Tests
         [Fact]
         public void Module_map_never_replaces_a_mapping_and_refuses_an_unmapped_interface()
         {
-            TkCtx.InjectModule(typeof(IAccountService), typeof(TestPlatform));
+            TkCtx.InjectModule(typeof(IAccountService), typeof(BasePlatformCommonService));
             Assert.Equal("AccountService", TkCtx.Service<IAccountService>().GetType().Name);
             Assert.NotSame(TkCtx.Service<IAccountService>(), TkCtx.Service<IAccountService>());
 
@@ -99,7 +89,7 @@ namespace PeldaRix.Tests
             var device = TkCtx.CommonService.GetOrCreateDevice();
 
             Assert.Equal("kept-id", device.UniqueId);
-            Assert.Equal("Driver", device.SystemType);
+            Assert.Equal(TkCtx.PlatformCommonService.GetSystemType(), device.SystemType);
             Assert.Single(TkCtx.Db.All<DeviceInfosDto>());
 
             db.Write(() => db.RemoveAll(nameof(DeviceInfosDto)));

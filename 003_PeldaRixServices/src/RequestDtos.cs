@@ -76,9 +76,12 @@ namespace PeldaRix.Services
     }
 
     /// <summary>
-    /// Body of estimation/approach.
+    /// Body of estimation/approach: the pickup, and the taxi chosen (none: the nearest free one).
     /// </summary>
     public class ApproachEstimationDto
     {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        public string TaxiId { get; set; }
     }
 }
