@@ -32,5 +32,12 @@ namespace PeldaRix.Driver
             searchEntry.CursorPosition = searchEntry.Text?.Length ?? 0;
 
         }
+
+        protected override bool OnBackButtonPressed()
+        {
+            // The back key closes the modal as the arrow does, so the entry can open it again.
+            ((CityCodeSelectionModalVm)BindingContext).BackBtnCmd.Execute(null);
+            return true;
+        }
     }
 }
