@@ -111,6 +111,7 @@ namespace Xamarin.Forms.Platform.Android
                 case Button button: Add("Button: " + Clean(button.Text)); return;
                 case ImageButton button: Add("ImageButton: " + ((button.Source as FileImageSource)?.File ?? button.Source?.ToString())); return;
                 case Switch toggle: Add("Switch: " + (toggle.IsToggled ? "on" : "off")); return;
+                case WebView web: Add("WebView: " + (web.Source is UrlWebViewSource url ? url.Url : System.Text.RegularExpressions.Regex.Replace((web.Source as HtmlWebViewSource)?.Html ?? "", @"(?s)(<head.*?</head>|<[^>]*>|\s)+", " ").Trim())); return;
                 case Picker picker:
                     var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "";
                     Add($"Picker: {Clean(selected)} ({Clean(picker.Title)})");
