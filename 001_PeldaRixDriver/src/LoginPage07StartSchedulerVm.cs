@@ -18,8 +18,9 @@ namespace PeldaRix.Driver
         public LoginPage07StartSchedulerVm()
         {
             // Rebuilds the selection from schedules stored earlier, so returning to this step
-            // shows them again. A stored day only turns its flag on, so days left out of the store
-            // keep their defaults (Monday to Friday on) rather than being cleared.
+            // shows them again. A stored schedule replaces the defaults (Monday to Friday on).
+            if (TkCtx.Db.All<DriverStartScheduleDto>().Any())
+                MondaySelected = TuesdaySelected = WednesdaySelected = ThursdaySelected = FridaySelected = false;
             foreach (DriverStartScheduleDto driverStartScheduleDto in TkCtx.Db.All<DriverStartScheduleDto>())
             {
                 // Matches the English day names that Process writes; any other value falls to
@@ -461,10 +462,10 @@ namespace PeldaRix.Driver
 
             // Saves all selected days in one transaction. The second argument to Add asks Realm to
             // update an object with the same primary key instead of failing on a duplicate. Days
-            // no longer selected are not removed here, so an older stored day can still turn its
-            // flag on in the constructor.
+            // no longer selected are removed first.
             TkCtx.Db.Write(() =>
             {
+                TkCtx.Db.RemoveAll("DriverStartScheduleDto");
                 foreach (var dto in dtoList)
                 {
                     TkCtx.Db.Add(dto, true);
