@@ -3,7 +3,7 @@
 //   PELDARIX_NETWORK_FILE holds a NetworkAccess name (e.g. None); checked every second, changes raise ConnectivityChanged
 //   on the main thread.
 // - Geolocation: the position in PELDARIX_GPS ("latitude,longitude[,accuracy]", default 48.8566,2.3522,10); "off" is a
-//   GPS switched off (FeatureNotEnabledException).
+//   GPS switched off (FeatureNotEnabledException); PELDARIX_PERMISSION_LOCATION=Denied refuses it (PermissionException).
 // - Launcher: writes the opened URI to the screen.
 using System;
 using System.Globalization;
@@ -93,6 +93,8 @@ namespace Xamarin.Essentials
             string gps = Environment.GetEnvironmentVariable("PELDARIX_GPS");
             if (string.Equals(gps, "off", StringComparison.OrdinalIgnoreCase))
                 throw new FeatureNotEnabledException("Location services are not enabled on device.");
+            if (string.Equals(Environment.GetEnvironmentVariable("PELDARIX_PERMISSION_LOCATION"), "Denied", StringComparison.OrdinalIgnoreCase))
+                throw new PermissionException("LocationWhenInUse permission was not granted: Denied");
             double[] v = (string.IsNullOrEmpty(gps) ? "48.8566,2.3522,10" : gps).Split(',')
                 .Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
             return Task.FromResult(new Location(v[0], v[1]) { Accuracy = v.Length > 2 ? v[2] : (double?)null });
