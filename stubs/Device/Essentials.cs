@@ -88,14 +88,16 @@ namespace Xamarin.Essentials
 
     public static class Geolocation
     {
-        public static Task<Location> GetLocationAsync(GeolocationRequest request)
+        public static async Task<Location> GetLocationAsync(GeolocationRequest request)
         {
+            // A fix is never at hand at once: the caller goes on and resumes later, as on a phone.
+            await Task.Yield();
             string gps = Environment.GetEnvironmentVariable("PELDARIX_GPS");
             if (string.Equals(gps, "off", StringComparison.OrdinalIgnoreCase))
                 throw new FeatureNotEnabledException("Location services are not enabled on device.");
             double[] v = (string.IsNullOrEmpty(gps) ? "48.8566,2.3522,10" : gps).Split(',')
                 .Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-            return Task.FromResult(new Location(v[0], v[1]) { Accuracy = v.Length > 2 ? v[2] : (double?)null });
+            return new Location(v[0], v[1]) { Accuracy = v.Length > 2 ? v[2] : (double?)null };
         }
     }
 

@@ -271,6 +271,7 @@ app.MapPost("/{t}/hails/driver/{hailId}/cancel", (string t, string hailId, RateB
 {
     if (!s.Hails.TryGetValue(hailId, out var h) || h.Driver != a) return NotFound();
     h.DriverRate = b;
+    Log($"hail {hailId}: cancelled by the driver ({b.Reason}: {b.Comment})");
     if (!h.IsClosed && h.RideId == null) s.Close(h, "incident_taxi");
     else Release(h);
     return true;
@@ -352,6 +353,7 @@ app.MapPost("/{t}/rides/driver/{rideId}/rate", (string t, string rideId, RateBod
     if (DriverRide(a, rideId, out var r) is { } e) return e;
     if (b.Rate is < 0 or > 5) return false;
     r.DriverRate = b;
+    Log($"ride {rideId}: rated {b.Rate} by the driver ({b.Reason}: {b.Comment})");
     return true;
 }));
 
