@@ -136,15 +136,23 @@ namespace PeldaRix.Driver
             }
 
             // Each tick takes one second off the countdown, and it reaches zero after the
-            // remaining seconds.
-            HailResponseTimeout--;
-
-            if (HailResponseTimeout > 0)
+            // remaining seconds. The countdown is on screen, so it is counted on the main thread.
+            Device.BeginInvokeOnMainThread(() =>
             {
-                return;
-            }
+                if (_stopTimer)
+                {
+                    return;
+                }
 
-            OnTimeout();
+                HailResponseTimeout--;
+
+                if (HailResponseTimeout > 0)
+                {
+                    return;
+                }
+
+                OnTimeout();
+            });
         }
 
         private void OnTimeout()

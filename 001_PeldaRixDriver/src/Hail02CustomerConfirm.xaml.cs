@@ -1,4 +1,5 @@
 using PeldaRix.Services;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -27,7 +28,9 @@ namespace PeldaRix.Driver
         {
             // The cast throws if BindingContext was replaced after construction.
             var tempViewModel = ((Hail02CustomerConfirmVm)BindingContext);
-            tempViewModel.StopTimer();
+            // Going to the background leaves this page on top: its countdown and polling go on.
+            if (TkPage.Navigation.NavigationStack.LastOrDefault() != this)
+                tempViewModel.StopTimer();
 
             // Undoes the block set in OnAppearing; without it, going back stays blocked after
             // leaving this screen.

@@ -1,4 +1,5 @@
 using PeldaRix.Services;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -27,7 +28,9 @@ namespace PeldaRix.Driver
         /// </summary>
         protected override void OnDisappearing()
         {
-            ((Hail03TravellerCanceledVm)this.BindingContext).StopTimer();
+            // Going to the background leaves this page on top: its countdown goes on.
+            if (TkPage.Navigation.NavigationStack.LastOrDefault() != this)
+                ((Hail03TravellerCanceledVm)this.BindingContext).StopTimer();
             TkEvents.AllowGoBack(true);
             base.OnDisappearing();
         }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PeldaRix.Services;
@@ -29,7 +30,9 @@ namespace PeldaRix.Driver
         /// </summary>
         protected override void OnDisappearing()
         {
-            ((Hail03TravellerTimeoutVm) BindingContext).StopTimer();
+            // Going to the background leaves this page on top: its countdown goes on.
+            if (TkPage.Navigation.NavigationStack.LastOrDefault() != this)
+                ((Hail03TravellerTimeoutVm) BindingContext).StopTimer();
             TkEvents.AllowGoBack(true);
             base.OnDisappearing();
         }

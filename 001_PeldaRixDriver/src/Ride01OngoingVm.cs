@@ -39,6 +39,9 @@ namespace PeldaRix.Driver
             // Realm objects are tied to the thread that reads them, so the lookup, the writes and
             // the navigation all run together on the main thread.
             Device.BeginInvokeOnMainThread(async () => {
+                // The ride leaves this screen: its cancellation check stops, or it would show on the next screens too.
+                _timer.Dispose();
+                _stopTimer = true;
                 var ride = TkCtx.Db.Find<RideDto>(_rideId);
                 TkCtx.Db.Write(() =>
                 {
