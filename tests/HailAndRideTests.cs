@@ -20,7 +20,7 @@ namespace PeldaRix.Tests
         {
             server.WaitFor(" is free$");
             string hail = traveller.Hail(payMethod, phone);
-            app.Page("Hail01Received", "Vous avez une nouvelle course", 20);
+            app.Page("Hail01Received", "Votre client est à moins de 47 mètres", 20);
             return hail;
         }
 

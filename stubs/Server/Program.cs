@@ -164,7 +164,8 @@ app.MapPost("/{t}/drivers/status/{located}/{changed}", (string t, bool located, 
     return new
     {
         h.HailId,
-        CrowflyDistance = Distance(Km(h.TravellerLocationLatitude, h.TravellerLocationLongitude, a.Lat ?? 0, a.Lon ?? 0)),
+        // in metres: the app writes "à moins de {0} mètres"
+        CrowflyDistance = $"{Km(h.TravellerLocationLatitude, h.TravellerLocationLongitude, a.Lat ?? 0, a.Lon ?? 0) * 1000:0}",
         RegisteredDate = h.DispatchedAt,
         h.Provider
     };
