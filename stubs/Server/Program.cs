@@ -164,7 +164,8 @@ app.MapPost("/{t}/drivers/status/{located}/{changed}", (string t, bool located, 
     return new
     {
         h.HailId,
-        CrowflyDistance = Distance(Km(h.TravellerLocationLatitude, h.TravellerLocationLongitude, a.Lat ?? 0, a.Lon ?? 0)),
+        // in metres: the app writes "à moins de {0} mètres"
+        CrowflyDistance = $"{Km(h.TravellerLocationLatitude, h.TravellerLocationLongitude, a.Lat ?? 0, a.Lon ?? 0) * 1000:0}",
         RegisteredDate = h.DispatchedAt,
         h.Provider
     };
@@ -271,6 +272,7 @@ app.MapPost("/{t}/hails/driver/{hailId}/cancel", (string t, string hailId, RateB
 {
     if (!s.Hails.TryGetValue(hailId, out var h) || h.Driver != a) return NotFound();
     h.DriverRate = b;
+    Log($"hail {hailId}: cancelled by the driver ({b.Reason}: {b.Comment})");
     if (!h.IsClosed && h.RideId == null) s.Close(h, "incident_taxi");
     else Release(h);
     return true;
@@ -352,6 +354,7 @@ app.MapPost("/{t}/rides/driver/{rideId}/rate", (string t, string rideId, RateBod
     if (DriverRide(a, rideId, out var r) is { } e) return e;
     if (b.Rate is < 0 or > 5) return false;
     r.DriverRate = b;
+    Log($"ride {rideId}: rated {b.Rate} by the driver ({b.Reason}: {b.Comment})");
     return true;
 }));
 
