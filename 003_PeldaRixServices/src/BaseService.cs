@@ -33,11 +33,11 @@ namespace PeldaRix.Services
         private HttpClientHandler clientHandler = new HttpClientHandler { AllowAutoRedirect = true };
         private HttpClient clientConnection;
         /// <summary>
-        /// These are static, so they are cached once per process. After a logout or an account
-        /// switch, they keep the first user's values until the process restarts.
+        /// These are static, so they are cached once per process; Logout clears them, so the next
+        /// user's values are read again.
         /// </summary>
-        private static string apiBusinessController;
-        private static string authToken;
+        protected static string apiBusinessController;
+        protected static string authToken;
         #endregion
 
         #region Public Properties
@@ -104,8 +104,7 @@ namespace PeldaRix.Services
         #region Protected Member
         /// <summary>
         /// Returns default(T) for any network error, HTTP error or empty success body, and throws
-        /// only on invalid JSON. Callers cannot tell these cases apart. The DELETE method falls to
-        /// default and is never sent.
+        /// only on invalid JSON. Callers cannot tell these cases apart.
         /// </summary>
         protected async Task<T> ApiService<T>(string url, ApiMethod method, object postParams = null)
         {
@@ -137,6 +136,10 @@ namespace PeldaRix.Services
 
                     case ApiMethod.PUT:
                         response = await Client.PutAsync(url, strPostParams);
+                        break;
+
+                    case ApiMethod.DELETE:
+                        response = await Client.DeleteAsync(url);
                         break;
 
                     default:

@@ -122,6 +122,11 @@ namespace PeldaRix.Services
         /// </summary>
         public async Task<bool> Logout()
         {
+            // Read before the credentials row is removed below; a user never signed in has none.
+            var credentials = TkCtx.Db.All<UserCredentialsDto>().FirstOrDefault();
+            string token = credentials?.AuthToken;
+            // An unknown token answered 401 by the calls below asks for no second logout.
+            if (credentials != null) TkCtx.Db.Write(() => credentials.RegisterCompleted = false);
             await TkCtx.PlatformCommonService.PushUnRegister();
             await PurgeDatabase();
 
@@ -131,9 +136,9 @@ namespace PeldaRix.Services
                 TkCtx.Db.RemoveAll(nameof(UserCredentialsDto));
             });
 
-            // AuthToken is still readable here as long as it does not come from the credentials
-            // row removed above.
-            return await ApiService<bool>("account/" + AuthToken + "/logout", ApiMethod.GET);
+            // The next user signing up in this run reads their own token and controller.
+            authToken = apiBusinessController = null;
+            return await ApiService<bool>("account/" + token + "/logout", ApiMethod.GET);
         }
 
         /// <summary>

@@ -523,6 +523,7 @@ app.MapPost("/{t}/notifications", (string t, Device b) => s.Run(t, null, a =>
 {
     if (string.IsNullOrEmpty(b.PushHandle)) return false;
     a.Device = b;
+    Log($"{Name(a)} registered push device {b.PushHandle}");
     return true;
 }));
 
@@ -530,6 +531,7 @@ app.MapDelete("/{t}/notifications/{handle}", (string t, string handle) => s.Run(
 {
     if (a.Device?.PushHandle != handle) return false;
     a.Device.PushHandle = null;
+    Log($"{Name(a)} unregistered push device {handle}");
     return true;
 }));
 
