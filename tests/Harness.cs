@@ -225,7 +225,7 @@ namespace PeldaRix.Tests
             Type("Entry", "P", 1);
             Page("CityCodeSelectionModal", "Paris");
             Type("Entry", "Paris");
-            Page("CityCodeSelectionModal", "Item: Paris");
+            Page("CityCodeSelectionModal", "[3] Item: Paris");
             Tap("Item: Paris");
             Page("LoginPage04Paperwork", "Paris");
             Type("Entry", "ADS-" + phone, 2);
