@@ -45,13 +45,13 @@ namespace Android.App
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 
-        // Runs on the main loop. A SingleTop activity already on top is kept, as Android does.
+        // Runs on the main loop. A SingleTop activity already on top is kept and brought to the front, as Android does.
         internal static void Launch(Intent intent)
         {
             MainLoop.Thread = Thread.CurrentThread;
             bool singleTop = intent.Component.GetCustomAttribute<ActivityAttribute>()?.LaunchMode == LaunchMode.SingleTop
                 || (intent.Flags & ActivityFlags.SingleTop) != 0;
-            if (singleTop && top?.GetType() == intent.Component) return;
+            if (singleTop && top?.GetType() == intent.Component) { HeadlessPlatform.Foreground(); return; }
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             activity.Intent = intent;
             top = activity;

@@ -238,6 +238,12 @@ namespace Xamarin.Forms.Platform.Android
             Watch(App.SendSleepAsync());
         }
 
+        // An activity started while the app is in the background brings it back, as Android does.
+        public static void Foreground()
+        {
+            if (App != null && Asleep) Resume();
+        }
+
         internal static void Resume()
         {
             Asleep = false;

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.Runtime;
@@ -59,6 +61,25 @@ namespace PeldaRix.Driver.Droid
 
             TkAppContext = this;
             LoadApplication(new AppRoot());
+
+            // The app launches itself at the driver's next start of activity ("Jours & Heures
+            // d'activité"), should it be closed by then; with no start ahead none is pending.
+            long? nextStart = NextStartOfActivity();
+            if (nextStart.HasValue) AppLauncherBroadcast.SetAlarm(this, nextStart.Value);
+            else AppLauncherBroadcast.CancelAlarm(this);
+        }
+
+        private static long? NextStartOfActivity()
+        {
+            var schedules = TkCtx.Db.All<DriverStartScheduleDto>().ToList();
+            for (int day = 0; day <= 7; day++)
+            {
+                var date = DateTime.Today.AddDays(day);
+                var schedule = schedules.FirstOrDefault(s => s.WeekDay == date.DayOfWeek.ToString());
+                var start = schedule == null ? DateTime.MinValue : date.AddHours(schedule.StartHour).AddMinutes(schedule.StartMinute);
+                if (start > DateTime.Now) return new DateTimeOffset(start).ToUnixTimeMilliseconds();
+            }
+            return null;
         }
         
         /// <summary>
