@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Text;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -94,19 +96,55 @@ namespace PeldaRix.Tests
             app.Alert("merci de vérifier vos informations", "OK");
         }
 
+        /// <summary>
+        /// A traveller signs up and hails a taxi at the driver's position, paying cash, with plain HTTP calls to the
+        /// server's traveller routes; returns a call of those routes with the traveller's token, and the hail id.
+        /// </summary>
+        internal static (Func<HttpMethod, string, string, JsonNode> call, string hailId) Hail(Server server, string phone)
+        {
+            var http = new HttpClient { BaseAddress = new Uri(server.Url) };
+            string token = "";
+            JsonNode Call(HttpMethod method, string path, string json) => JsonNode.Parse(http.Send(new HttpRequestMessage(method, token + path)
+                { Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json") }).Content.ReadAsStringAsync().Result);
+            string initial = Call(HttpMethod.Post, "account/register/phone", $"{{\"SystemType\":\"Traveller\",\"Platform\":\"Android\",\"PhoneNumber\":\"{phone}\",\"DeviceUniqueId\":\"t\",\"DiallingCode\":\"\"}}")["UserInitialToken"].GetValue<string>();
+            token = Call(HttpMethod.Get, $"account/register/{initial}/Traveller/validate/{server.SmsCode(phone)}", null).GetValue<string>() + "/";
+            Call(HttpMethod.Post, "travellers/register/basics", "{\"Firstname\":\"Marie\",\"Lastname\":\"Martin\",\"Email\":\"m@example.org\"}");
+            string place = "\"City\":\"Paris\",\"Latitude\":48.857,\"Longitude\":2.352";
+            string hailId = Call(HttpMethod.Post, "hails/register/solvavan", "{\"TravellerLocationLatitude\":48.857,\"TravellerLocationLongitude\":2.352,\"SelectedPayMethodId\":1,"
+                + $"\"TakeOffAddress\":{{\"Street\":\"Rue de Rivoli\",{place}}},\"TargetAddress\":{{\"Street\":\"Rue de Dunkerque\",{place}}}}}")["HailId"].GetValue<string>();
+            return (Call, hailId);
+        }
+
         [Fact]
-        public void The_ride_history_of_a_driver_without_rides_shows_the_total_and_the_empty_state_whatever_the_filter()
+        public void The_ride_history_shows_the_share_of_rides_done_and_the_rides_since_the_date_by_pay_method()
         {
             using var server = new Server();
             using var app = new App(server.Url, NewData(), Camera());
             app.SignUp(server, "0620000003");
             Open(app, "Mon historique", "RideHistoryPage");
-            Assert.Contains("Total des courses : 0", app.Screen);
-            Assert.Contains(DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"), app.Screen);
+            Assert.Contains("Vous n'avez pas de courses.", app.Screen);
+            Open(app, "Home", "RootPage");
+            var (call, hailId) = Hail(server, "0690000003");
+            app.Page("Hail01Received");
+            app.Tap("] Button:", 1);
+            app.Page("Hail02CustomerConfirm");
+            call(HttpMethod.Put, "hails/traveller/confirm", $"{{\"HailId\":\"{hailId}\",\"HailResponseCode\":\"AcceptedTaxi\"}}");
+            app.Page("Hail03Incoming");
+            app.Tap("] Button:", 2);
+            app.Page("Ride01Ongoing");
+            app.Tap("] Button:");
+            app.Page("Ride03Notation");
+            app.Tap("] Button:");
+            app.Page("RootPage");
+            Open(app, "Mon historique", "RideHistoryPage");
+            Assert.Contains("100% des courses faites Total des courses : 1", app.Screen);
+            Assert.Contains("Rue de Rivoli", app.Screen);
             app.Toggle("Switch: off", 1);
-            Assert.Contains("Vous n'avez pas de courses.", app.Page("RideHistoryPage", "Switch: on"));
+            app.Page("RideHistoryPage", "Vous n'avez pas de courses.");
             app.Toggle("Switch: off", 1);
-            Assert.Contains("Vous n'avez pas de courses.", app.Page("RideHistoryPage", "Switch: on"));
+            app.Page("RideHistoryPage", "Item: ");
+            app.Type("Date:", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+            app.Page("RideHistoryPage", "Vous n'avez pas de courses.");
         }
 
         [Fact]

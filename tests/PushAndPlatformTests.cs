@@ -147,12 +147,7 @@ namespace PeldaRix.Tests
             using var app = new App(server.Url, NewData(), Camera());
             app.SignUp(server, "0620000014");
             server.WaitFor("0620000014\\) registered push device token-");
-            using var http = new HttpClient { BaseAddress = new Uri(server.Url) };
-            JsonNode Post(string path, string json) => JsonNode.Parse(http.PostAsync(path, new StringContent(json, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
-            string initial = Post("account/register/phone", "{\"SystemType\":\"Traveller\",\"Platform\":\"Android\",\"PhoneNumber\":\"0690000014\",\"DeviceUniqueId\":\"t\",\"DiallingCode\":\"\"}")["UserInitialToken"].GetValue<string>();
-            string token = http.GetStringAsync($"account/register/{initial}/Traveller/validate/{server.SmsCode("0690000014")}").Result.Trim('"');
-            Post(token + "/travellers/register/basics", "{\"Firstname\":\"Marie\",\"Lastname\":\"Martin\",\"Email\":\"m@example.org\"}");
-            Post(token + "/hails/register/solvavan", "{\"TravellerLocationLatitude\":48.857,\"TravellerLocationLongitude\":2.352}");
+            Hail(server, "0690000014");
             app.WaitFor("^NOTIFICATION Nouvelle course Solvavan: Vous avez reçu une course");
             app.Page("Hail01Received");
             app.Send("back");
