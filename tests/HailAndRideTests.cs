@@ -134,7 +134,7 @@ namespace PeldaRix.Tests
         }
 
         [Fact]
-        public void A_ride_paid_cash_or_in_app_ends_with_the_rating()
+        public void A_ride_paid_cash_or_in_app_ends_with_the_rating_and_the_in_app_money_is_cashed_out()
         {
             using var server = new Server();
             using var app = new App(server.Url, NewData(), Camera);
@@ -162,6 +162,21 @@ namespace PeldaRix.Tests
             app.Page("Ride03Notation");
             server.WaitFor($"ride {ride}: closed");
             Rate(server, app, ride);
+
+            MenuTests.Open(app, "Mes Encaissements", "CashingPage");
+            app.Page("CashingPage", "Label: 24.60");
+            app.Tap("IBAN du Compte");
+            app.Page("CashingPage", "Valider");
+            app.Type("Nom du titulaire", "Jean Dupont");
+            app.Type("N° IBAN", "FR7630006000011234567890189");
+            foreach (string photo in new[] { "Photo RIB", "Photo CNI ou", "Photo Verso" }) app.Tap(photo);
+            app.Tap("Valider");
+            server.WaitFor("registered IBAN");
+            app.Tap("] Button:");
+            app.Alert("Votre transfert à été effectué correctement.", "OK");
+            server.WaitFor("cash-out of 24.6 EUR to FR7630006000011234567890189");
+            MenuTests.Open(app, "Mes Encaissements", "CashingPage");
+            Assert.Contains("Label: 0.00", app.Screen);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace PeldaRix.Tests
         internal static Dictionary<string, string> Camera() =>
             new Dictionary<string, string> { ["PELDARIX_CAMERA_IMAGE"] = Path.Combine(AppContext.BaseDirectory, "photo.png") };
 
-        private static void Open(App app, string row, string page)
+        internal static void Open(App app, string row, string page)
         {
             app.Send("menu");
             app.Page("MenuPage");
