@@ -47,12 +47,12 @@ namespace PeldaRix.Driver
                 }
                 else
                 {
-                    // The search runs on a background thread without awaiting, so a slower earlier
-                    // query can finish last and overwrite newer results.
+                    // The search runs on a background thread without awaiting; a slower earlier
+                    // query that finishes last is dropped, so it can't overwrite newer results.
                     Task.Run(async () =>
                     {
                         var result = await TkCtx.DriverService.SearchCity(value);
-                        ResultList = new List<CityCodeDto>(result);
+                        if (value == search) ResultList = new List<CityCodeDto>(result);
                     });
                 }
                 SetValue<string>(ref search, value);
