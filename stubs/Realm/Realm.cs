@@ -156,7 +156,10 @@ namespace Realms
             foreach (RealmObject o in _objects)
                 rows.Add(new JObject { ["Type"] = o.GetType().FullName + ", " + o.GetType().Assembly.GetName().Name, ["Row"] = ToJson(o) });
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, rows.ToString());
+            // Written aside then swapped in, so a process ended mid-write leaves the last saved store whole.
+            File.WriteAllText(path + ".tmp", rows.ToString());
+            if (File.Exists(path)) File.Replace(path + ".tmp", path, null);
+            else File.Move(path + ".tmp", path);
         }
 
         private static List<RealmObject> Load(string path)
