@@ -62,7 +62,8 @@ namespace PeldaRix.Tests
         [Fact]
         public void The_driver_accepts_declines_or_lets_a_hail_run_out()
         {
-            using var server = new Server();
+            // the server gives up on the driver after the phone's 30 s, so the phone's report of its run-out comes first
+            using var server = new Server(new Dictionary<string, string> { ["PELDARIX_SERVER_HAIL_TIMEOUT"] = "33" });
             using var app = new App(server.Url, NewData(), Camera);
             app.SignUp(server, "0610000001");
             using var traveller = new Traveller(server, "0620000001");

@@ -109,14 +109,14 @@ namespace PeldaRix.Tests
     /// </summary>
     public class Server : Program
     {
-        public Server(int port)
-            : base("stubs/Server", "PeldaRix.Server", new Dictionary<string, string> { ["PELDARIX_API_URL"] = "http://127.0.0.1:" + port + "/" })
+        public Server(int port, IDictionary<string, string> settings = null)
+            : base("stubs/Server", "PeldaRix.Server", new Dictionary<string, string>(settings ?? new Dictionary<string, string>()) { ["PELDARIX_API_URL"] = "http://127.0.0.1:" + port + "/" })
         {
             Url = "http://127.0.0.1:" + port + "/";
             WaitFor("Now listening on");
         }
 
-        public Server() : this(FreePort())
+        public Server(IDictionary<string, string> settings = null) : this(FreePort(), settings)
         {
         }
 

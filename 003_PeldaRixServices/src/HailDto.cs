@@ -13,9 +13,6 @@ namespace PeldaRix.Services
         /// </summary>
         public enum HailStatuses
         {
-            accepted_by_customer,
-            declined_by_customer,
-            timeout_customer,
             incident_customer
         }
 
