@@ -161,7 +161,7 @@ app.MapPost("/{t}/drivers/status/{located}/{changed}", (string t, bool located, 
     if (located && (b.Latitude != 0 || b.Longitude != 0)) (a.Lat, a.Lon, a.Precision) = (b.Latitude, b.Longitude, b.Precision);
     // a hail is handed on until the driver declares it received, and never past its answer time
     var h = a.Hail;
-    if (h == null || h.Driver != a || h.Status != "received_by_operator" || (DateTimeOffset.Now - h.DispatchedAt).TotalSeconds > s.HailTimeout) return null;
+    if (h == null || h.Driver != a || h.Status != "received_by_operator" || s.AnswerTimeOver(h)) return null;
     return new
     {
         h.HailId,

@@ -351,6 +351,8 @@ public class Store
         Log($"hail {h.HailId}: {status}");
     }
 
+    public bool AnswerTimeOver(Hail h) => (DateTimeOffset.Now - h.DispatchedAt).TotalSeconds > HailTimeout;
+
     public bool Sees(Hail h, Account a) => h.Traveller == a || h.Driver == a || h.Declined.Contains(a.Id);
     public bool Sees(Ride r, Account a) => r.Traveller == a || r.Driver == a;
 
@@ -360,7 +362,7 @@ public class Store
         var now = DateTimeOffset.Now;
         foreach (var h in Hails.Values.Where(x => !x.IsClosed).ToList())
         {
-            if (h.Status is "received_by_operator" or "received_by_taxi" && (now - h.DispatchedAt).TotalSeconds > HailTimeout)
+            if (h.Status is "received_by_operator" or "received_by_taxi" && AnswerTimeOver(h))
             {
                 h.Status = "timeout_taxi";
                 Log($"hail {h.HailId}: timeout_taxi");
