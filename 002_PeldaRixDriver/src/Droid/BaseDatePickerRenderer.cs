@@ -27,8 +27,8 @@ namespace PeldaRix.Driver.Droid
         {
             base.OnElementChanged(e);
 
-            // Control is null when the element is being detached, so styling is skipped.
-            if (Control == null) return;
+            // Control or Element is null when the element is being detached, so styling is skipped.
+            if (Control == null || Element == null) return;
 
             // Replaces the native underline background with the element's plain colour.
             Control.SetBackgroundColor(Element.BackgroundColor.ToAndroid());

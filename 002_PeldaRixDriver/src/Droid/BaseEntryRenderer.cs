@@ -25,7 +25,7 @@ namespace PeldaRix.Driver.Droid
             // Base must run first; it creates Control, which is null until then.
             base.OnElementChanged(e);
 
-            if (Control != null)
+            if (Control != null && Element != null)
              {
                  // Drops the native underline background in favour of the Forms background colour.
                  Control.SetBackgroundColor(Element.BackgroundColor.ToAndroid());

@@ -22,7 +22,7 @@ namespace PeldaRix.Driver.Droid
         {
             // Base must run first so that Control exists.
             base.OnElementChanged(e);
-            if (Control != null)
+            if (Control != null && Element != null)
                 Control.SetBackgroundColor(Element.BackgroundColor.ToAndroid());
         }
     }

@@ -24,7 +24,7 @@ namespace PeldaRix.Driver.Droid
         {
             // Base creates Control; styling before this call would find it null.
             base.OnElementChanged(e);
-             if (Control != null)
+             if (Control != null && Element != null)
             {
                 Control.SetBackgroundColor(Element.BackgroundColor.ToAndroid());
                 // Clears the native inner padding so the time text lines up with the other fields.

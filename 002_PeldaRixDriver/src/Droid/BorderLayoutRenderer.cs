@@ -30,15 +30,20 @@ namespace PeldaRix.Driver.Droid
             // during detach.
             BorderLayoutRendererVisual.UpdateBackground(Element, ViewGroup);
 
+            // The handlers of an earlier element are removed, so one tap runs its command once.
+            LongClick -= OnLongClick;
+            Click -= OnClick;
             if (Element == null) return;
 
-            // Handlers are added on each element change and never removed, so re-attaching the
-            // renderer adds a further handler each time.
             if (Element.LongPressCommand != null)
-                LongClick += (sender, args) => Element.LongPressCommand.Execute(Element.LongPressCommandParameter);
+                LongClick += OnLongClick;
 
             if (Element.TapCommand != null)
-                Click += (s, args) => Element.TapCommand.Execute(Element.TapCommandParameter);
+                Click += OnClick;
         }
+
+        void OnLongClick(object sender, System.EventArgs args) => Element.LongPressCommand.Execute(Element.LongPressCommandParameter);
+
+        void OnClick(object s, System.EventArgs args) => Element.TapCommand.Execute(Element.TapCommandParameter);
     }
 }

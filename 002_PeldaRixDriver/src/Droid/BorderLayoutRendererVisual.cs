@@ -18,6 +18,8 @@ namespace PeldaRix.Driver.Droid
     {
         public static void UpdateBackground(TkBorderLayout border, Android.Views.View view)
         {
+            // No border once the renderer has been detached from its element.
+            if (border == null) return;
             Thickness stroke = border.StrokeThickness;
             Android.Content.Context context = view.Context;
             GradientDrawable strokeDrawable = null;

@@ -229,11 +229,10 @@ namespace PeldaRix.Driver.Droid
                 if (telephonyManager?.CallState == CallState.Offhook)
                 {
                     Vibration.Vibrate(250);
-                    // The delays are not awaited, so the three vibrations are started back to back
-                    // without pauses.
-                    Task.Delay(500);
+                    // Half a second's pause between the three vibrations.
+                    Task.Delay(500).Wait();
                     Vibration.Vibrate(250);
-                    Task.Delay(500);
+                    Task.Delay(500).Wait();
                     Vibration.Vibrate(250);
                 }
             }

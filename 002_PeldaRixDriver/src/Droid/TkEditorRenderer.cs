@@ -24,7 +24,7 @@ namespace PeldaRix.Driver.Droid
         {
             base.OnElementChanged(e);
 
-             if (Control != null)
+             if (Control != null && Element != null)
             {
                 // The cast throws if this renderer is attached to an Editor that is not a
                 // TkEditor.

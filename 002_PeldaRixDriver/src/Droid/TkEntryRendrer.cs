@@ -19,7 +19,7 @@ namespace PeldaRix.Driver.Droid
             // The base class sets the background colour before alignment is applied here.
             base.OnElementChanged(e);
 
-            if (Control != null)
+            if (Control != null && Element != null)
              {
                 // The cast assumes this renderer is only registered for TkEntry.
                 TkEntry entry = (TkEntry)Element;
@@ -30,9 +30,7 @@ namespace PeldaRix.Driver.Droid
                         Control.Gravity = GravityFlags.CenterHorizontal | GravityFlags.CenterVertical;
                         break;
                     case CustomTextAlignment.Right:
-                        // Right maps to horizontal centring, so on Android Right looks the same as
-                        // Center apart from vertical placement.
-                        Control.Gravity = GravityFlags.CenterHorizontal;
+                        Control.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
                         break;
 
                     case CustomTextAlignment.Left:

@@ -19,7 +19,7 @@ namespace PeldaRix.Driver.Droid
             // The base class applies the background colour first.
             base.OnElementChanged(e);
 
-            if (Control != null)
+            if (Control != null && Element != null)
             {
                 // The cast assumes this renderer is only registered for TkPicker.
                 TkPicker entry = (TkPicker)Element;
@@ -30,9 +30,7 @@ namespace PeldaRix.Driver.Droid
                         Control.Gravity = GravityFlags.CenterHorizontal | GravityFlags.CenterVertical;
                         break;
                     case CustomTextAlignment.Right:
-                        // Right is rendered as horizontally centred, the same mapping as
-                        // TkEntryRendrer.
-                        Control.Gravity = GravityFlags.CenterHorizontal;
+                        Control.Gravity = GravityFlags.Right | GravityFlags.CenterVertical;
                         break;
 
                     case CustomTextAlignment.Left:
