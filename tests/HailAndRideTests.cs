@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace PeldaRix.Tests
@@ -103,6 +105,9 @@ namespace PeldaRix.Tests
             app.Page("RootPage", "LIBRE", 35);
 
             Incoming(server, app, traveller);
+            server.Dispose();
+            app.Tap("] Button: ", 2);
+            Assert.Throws<TimeoutException>(() => app.WaitFor("^!!! ERROR", 5));
         }
 
         [Fact]
@@ -202,6 +207,18 @@ namespace PeldaRix.Tests
             app.Page("Ride03Notation");
             Assert.Throws<TimeoutException>(() => app.WaitFor("^!!! ALERT", 3));
             Rate(server, app, ride);
+
+            // on a slow network the screen's once-a-second checks of the ride overlap: the cancel still shows once
+            using var slow = new Server(new Dictionary<string, string> { ["PELDARIX_SERVER_DELAY"] = "1500" });
+            using var slowApp = new App(slow.Url, NewData(), Camera);
+            slowApp.SignUp(slow, "0610000015");
+            using var slowTraveller = new Traveller(slow, "0620000015");
+            ride = OnBoard(slow, slowApp, slowTraveller);
+            Assert.True(slowTraveller.CancelRide(ride));
+            slowApp.Alert("Le client à annulé la course", "OK");
+            slowApp.Page("Ride03Notation");
+            Thread.Sleep(3000);
+            Assert.Single(Regex.Matches(slowApp.Output, "ALERT .*Le client à annulé la course"));
         }
 
         [Fact]

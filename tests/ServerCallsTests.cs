@@ -124,6 +124,8 @@ namespace PeldaRix.Tests
 
             Assert.True(await TkCtx.TravellerService.AddPromoCode("BIENVENUE"));
             Assert.False(await TkCtx.TravellerService.AddPromoCode("ETE2019"));
+            Assert.Null(TkCtx.Db.Find<PromoCodeDto>("ETE2019"));
+            Assert.False(await TkCtx.TravellerService.AddPromoCode("BIENVENUE"));
             TkCtx.Db.Write(() => TkCtx.Db.RemoveAll(nameof(PromoCodeDto)));
             await TkCtx.TravellerService.GetPromoCode();
 
@@ -196,6 +198,8 @@ namespace PeldaRix.Tests
                 var traveller = TkCtx.Service<ITravellerService>();
                 Assert.Null(await traveller.GetEstimation("pl-louvre", "pl-gare-du-nord"));
                 Assert.False(await traveller.UploadAvatar(new AvatarDto { Type = "avatar", MimeType = "image/png", Content = new byte[] { 1 } }));
+                Assert.False(await TkCtx.DriverService.Paperwork(new DriverPaperworkDto { VehicleLicencePlate = "AB-123-CD" }));
+                Assert.Empty(TkCtx.Db.All<DriverPaperworkDto>());
             }
             finally
             {

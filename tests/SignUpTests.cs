@@ -84,7 +84,11 @@ namespace PeldaRix.Tests
             app.Type("Entry", "508", 2);
             app.Page("LoginPage05Vehicle");
             app.Type("Entry", "Noir", 3);
+            app.Type("Entry", "quatre", 4);
+            app.Tap("VALIDER");
+            app.Alert("Le nombre de siège", "OK");
             app.Type("Entry", "4", 4);
+            app.Page("LoginPage05Vehicle");
             app.Tap("VALIDER");
             app.Page("LoginPage06Justificatory");
             app.Tap("VALIDER");

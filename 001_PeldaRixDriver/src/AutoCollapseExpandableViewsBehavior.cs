@@ -52,6 +52,8 @@ namespace PeldaRix.Driver
         protected override void OnDetachingFrom(Layout<View> bindable)
         {
             base.OnDetachingFrom(bindable);
+            bindable.ChildAdded -= Bindable_ChildAdded;
+            bindable.ChildRemoved -= Bindable_ChildRemoved;
 
             // Unhooks the children still in the layout; children removed earlier were already
             // unhooked in Bindable_ChildRemoved.

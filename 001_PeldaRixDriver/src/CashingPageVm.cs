@@ -148,8 +148,8 @@ namespace PeldaRix.Driver
             var media = Plugin.Media.CrossMedia.Current;
             await media.Initialize();
 
-            // Stops only when neither taking nor picking photos is available.
-            if (!media.IsTakePhotoSupported && !media.IsPickPhotoSupported)
+            // Stops when no camera can take the photo.
+            if (!media.IsCameraAvailable || !media.IsTakePhotoSupported)
             {
                 await TkPage.DisplayAlert("", "La prise de photo n'est pas supportée.", "OK");
                 return;
@@ -170,7 +170,8 @@ namespace PeldaRix.Driver
 
                 using (var memoryStream = new MemoryStream())
                 {
-                    file.GetStream().CopyTo(memoryStream);
+                    using (var stream = file.GetStream())
+                        stream.CopyTo(memoryStream);
                     string docBase64 = Convert.ToBase64String(memoryStream.ToArray());
 
                     // A tag not listed here leaves the DTO unchanged.

@@ -47,12 +47,13 @@ namespace PeldaRix.Driver
                 }
                 else
                 {
-                    // The search runs on a background thread without awaiting; a slower earlier
-                    // query that finishes last is dropped, so it can't overwrite newer results.
+                    // The search runs on a background thread without awaiting; its results are
+                    // set on the main thread, and a slower earlier query that finishes last is
+                    // dropped, so it can't overwrite newer results.
                     Task.Run(async () =>
                     {
                         var result = await TkCtx.DriverService.SearchCity(value);
-                        if (value == search) ResultList = new List<CityCodeDto>(result);
+                        Device.BeginInvokeOnMainThread(() => { if (value == search) ResultList = new List<CityCodeDto>(result); });
                     });
                 }
                 SetValue<string>(ref search, value);

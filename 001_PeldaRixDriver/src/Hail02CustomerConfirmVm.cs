@@ -44,6 +44,10 @@ namespace PeldaRix.Driver
             // navigation are always touched from that one thread.
             Device.BeginInvokeOnMainThread(async () =>
             {
+                if (_stopTimer)
+                {
+                    return;
+                }
                 _timeout--;
 
                 // When the local countdown runs out first, it is handled as a passenger timeout
@@ -59,12 +63,15 @@ namespace PeldaRix.Driver
                 var hail = await TkCtx.HailService.GetHail(_hailId);
 
                 // A null hail or any status other than the three final ones means the passenger
-                // hasn't answered yet, so polling goes on.
-                if (hail == null || hail.Status != "accepted_by_customer" &&
+                // hasn't answered yet, so polling goes on. A slow fetch can end after another tick
+                // has already handled the answer: it then does nothing.
+                if (_stopTimer || hail == null || hail.Status != "accepted_by_customer" &&
                     hail.Status != "declined_by_customer" && hail.Status != "timeout_customer")
                 {
                     return;
                 }
+                _timer.Dispose();
+                _stopTimer = true;
 
                 // The fetched hail is stored so that later screens and PopDriverHailTimeout read
                 // its current state.
@@ -84,11 +91,6 @@ namespace PeldaRix.Driver
                 {
                     await PopDriverHailTimeout();
                 }
-
-                // Reached only after a final status has been handled, so the polling ends after
-                // the navigation.
-                _timer.Dispose();
-                _stopTimer = true;
             });
         }
 

@@ -111,6 +111,12 @@ namespace PeldaRix.Driver
 
                 LoaderView.Pop();
                 var rideId = await TkCtx.HailService.DeclareCustomerOnBoard(_hailId);
+                // Without a ride the driver stays here and may declare again.
+                if (rideId == null)
+                {
+                    LoaderView.Dismiss();
+                    return;
+                }
                 // Recorded before navigating, with the ride id returned by the service.
                 DriverStatusDto.SetTunnel(HailAndRideSteps.RideOngoing, rideId);
                 await TkPage.Navigation.PushAsync(new Ride01Ongoing(rideId));
@@ -137,11 +143,12 @@ namespace PeldaRix.Driver
             if (_stopTimer) { return; }
 
             // The poll runs on the main thread, so the navigation and tunnel update below happen
-            // on the UI thread; a null hail is skipped and the next tick retries.
+            // on the UI thread; a null hail is skipped and the next tick retries, and a slow
+            // answer that arrives once the polling has stopped is dropped.
             Device.BeginInvokeOnMainThread(async () =>
             {
                 var hail = await TkCtx.HailService.GetHail(_hailId);
-                if (hail == null) return;
+                if (hail == null || _stopTimer) return;
                 // Only a customer-side incident stops polling and leaves the screen; any other
                 // status keeps polling.
                 if (hail.Status == nameof(HailDto.HailStatuses.incident_customer))

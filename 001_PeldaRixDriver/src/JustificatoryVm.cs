@@ -46,7 +46,7 @@ namespace PeldaRix.Driver
             var media = Plugin.Media.CrossMedia.Current;
             await media.Initialize();
 
-            if (!media.IsTakePhotoSupported && !media.IsPickPhotoSupported)
+            if (!media.IsCameraAvailable || !media.IsTakePhotoSupported)
             {
                 await TkPage.DisplayAlert("", "La prise de photo n'est pas supportée.", "OK");
                 return;
@@ -69,7 +69,8 @@ namespace PeldaRix.Driver
 
                 using (var memoryStream = new MemoryStream())
                 {
-                    file.GetStream().CopyTo(memoryStream);
+                    using (var stream = file.GetStream())
+                        stream.CopyTo(memoryStream);
                     document.Content = memoryStream.ToArray();
                 }
             }

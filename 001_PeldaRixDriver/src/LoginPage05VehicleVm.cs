@@ -103,10 +103,8 @@ namespace PeldaRix.Driver {
                     if(string.IsNullOrEmpty(VehicleBrand)) msg += "La marque du véhicule est obligatoire\n";
                     if(string.IsNullOrEmpty(VehicleModel)) msg += "Le modèle du véhicule est obligatoire\n";
                     if(string.IsNullOrEmpty(VehicleColor)) msg += "La couleur du véhicule est obligatoire\n";
-                    // Only empty or the literal "0" are rejected here, so a value like "abc" or
-                    // "00" passes this check and reaches int.Parse below, which throws on
-                    // non-numeric text.
-                    if(string.IsNullOrEmpty(SeatsNum) || SeatsNum == "0") msg += "Le nombre de siège disponible ne peut être égale à 0";
+                    // Empty, non-numeric text and 0 are rejected here.
+                    if(!int.TryParse(SeatsNum, out int seatsNum) || seatsNum == 0) msg += "Le nombre de siège disponible ne peut être égale à 0";
                     // Every missing field is collected into one message so the driver sees all
                     // problems in a single alert rather than one per tap.
                     if(!string.IsNullOrEmpty(msg)) {
@@ -126,7 +124,7 @@ namespace PeldaRix.Driver {
                         LicencePlate = paperwork.VehicleLicencePlate,
                         ElectricOrHybrid = ElectricOrHybrid,
                         Color = VehicleColor,
-                        SeatsNum = int.Parse(SeatsNum),
+                        SeatsNum = seatsNum,
                         CreditCardAccepted = CreditCardAccepted,
                         AmexAccepted = AmexAccepted,
                         PetAccepted = PetAccepted,

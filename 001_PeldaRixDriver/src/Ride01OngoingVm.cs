@@ -34,6 +34,7 @@ namespace PeldaRix.Driver
             if (location == null)
             {
                 DriverStatusDto.SetLocationEnabled(false);
+                LoaderView.Dismiss();
                 return;
             }
             // Realm objects are tied to the thread that reads them, so the lookup, the writes and
@@ -119,7 +120,8 @@ namespace PeldaRix.Driver
             Device.BeginInvokeOnMainThread(async () =>
             {
                 var data = await TkCtx.RideService.GetOnboardData(_rideId);
-                if (data == null)
+                // A slow answer can arrive after another tick (or the stop) has ended the polling.
+                if (data == null || _stopTimer)
                 {
                     return;
                 }

@@ -249,6 +249,7 @@ namespace PeldaRix.Driver
 
                     // The timer ticks once per second. With the 7200 count set above, the screen
                     // returns to root after about two hours (7200 × 1 s).
+                    _antiFraudTimer?.Dispose();
                     _antiFraudTimer = new TkTimer(AntiFraudTimerCallbackHandler, null, 1000, 1000);
 
                     _isSendingAmount = false;
@@ -279,6 +280,8 @@ namespace PeldaRix.Driver
                 return new Command(async () =>
                 {
                     LoaderView.Pop();
+                    // The ride is closed: the anti-fraud return to root no longer applies.
+                    _antiFraudTimer?.Dispose();
 
                     var ride = TkCtx.Db.Find<RideDto>(_rideId);
 
@@ -318,9 +321,8 @@ namespace PeldaRix.Driver
 
         private void TimerCallbackHandler(object timerState)
         {
-            // The flag stops any work once a final state has been reached. In the time-limit
-            // branch it is the only thing that halts processing, since that branch does not
-            // dispose the timer.
+            // The flag stops any work once a final state has been reached, including a tick
+            // queued before the timer was disposed.
             if (_stopTimer)
                 return;
 
@@ -328,8 +330,9 @@ namespace PeldaRix.Driver
            {
                var updatedRide = await TkCtx.RideService.GetOnboardData(_rideId);
 
-               // A null result skips this tick. The next tick retries.
-               if (updatedRide == null)
+               // A null result skips this tick. The next tick retries. A slow answer that arrives
+               // after another tick has ended the polling is dropped.
+               if (updatedRide == null || _stopTimer)
                    return;
 
                // A cancellation takes precedence over payment. The ride is marked cancelled
@@ -338,6 +341,7 @@ namespace PeldaRix.Driver
                {
                    _timer.Dispose();
                    _stopTimer = true;
+                   _antiFraudTimer?.Dispose();
 
                    var ride = TkCtx.Db.Find<RideDto>(_rideId);
 
@@ -387,6 +391,7 @@ namespace PeldaRix.Driver
                // After two hours the driver may close the ride without a validated payment.
                if (timeSpan.TotalHours >= 2)
                {
+                   _timer.Dispose();
                    _stopTimer = true;
 
                    RideAmountVisibility = false;

@@ -87,9 +87,9 @@ namespace PeldaRix.Services
         public async Task<IList<GooglePlaceAutocompleteDto>> SearchAddress(string search, string location, string radius)
         {
             if (string.IsNullOrEmpty(search)) throw new ArgumentNullException(nameof(search));
-            // The search, location and radius values go into the path without encoding, so a slash
-            // in any of them changes the route.
-            var url = "googleapis/" + AuthToken + "/places/autocomplete/" + search + "/" + location + "/" + radius;
+            // The typed search is encoded, so a slash, question mark or hash in it can't change the
+            // route; location and radius go into the path as they are.
+            var url = "googleapis/" + AuthToken + "/places/autocomplete/" + Uri.EscapeDataString(search) + "/" + location + "/" + radius;
             return await ApiService<List<GooglePlaceAutocompleteDto>>(url, ApiMethod.GET);
         }
 
@@ -164,11 +164,15 @@ namespace PeldaRix.Services
             });
             var dbBytes = TkFileStorage.GetFileBytes("temp.realm", "Temp");
             var url = $"{AuthToken}/common/debug/local-database";
-            bool ret = await ApiService<bool>(url, ApiMethod.POST, dbBytes);
-            // This only runs if the upload returns; when it throws, the temp folder is left
-            // behind.
-            Directory.Delete(tempFolder, true);
-            return ret;
+            // The temp folder is removed whether the upload returns or throws.
+            try
+            {
+                return await ApiService<bool>(url, ApiMethod.POST, dbBytes);
+            }
+            finally
+            {
+                Directory.Delete(tempFolder, true);
+            }
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace PeldaRix.Services
 
         public async Task<List<CityCodeDto>> SearchCity(string search)
         {
-            return await ApiService<List<CityCodeDto>>("resources/city/" + search, ApiMethod.GET);
+            return await ApiService<List<CityCodeDto>>("resources/city/" + Uri.EscapeDataString(search), ApiMethod.GET);
         }
 
         public async Task<CityCodeDto> GetCity(string code)
@@ -30,9 +30,9 @@ namespace PeldaRix.Services
 
         public async Task<bool> Paperwork(DriverPaperworkDto dto)
         {
-            // The API result is discarded, so the local paperwork row is replaced even if the
-            // server answers false.
-            _ = await ApiService<bool>(AuthToken + "/drivers/register/paperwork", ApiMethod.POST, dto.ToApiContract());
+            // The local paperwork row is replaced only once the server accepts it.
+            if (!await ApiService<bool>(AuthToken + "/drivers/register/paperwork", ApiMethod.POST, dto.ToApiContract()))
+                return false;
             TkCtx.Db.Write(() =>
             {
                 // Only one paperwork row is kept: old rows are removed before the new one is

@@ -58,8 +58,9 @@ namespace PeldaRix.Services
 
         public async Task<string> DeclareCustomerOnBoard(string hailId)
         {
-            // No null check here: a null ride makes the write fail and BusinessId throw.
+            // A failed call gives no ride, and no ride id.
             var ride = await ApiService<RideDto>(AuthToken + "/hails/driver/declare/" + hailId + "/customer-on-board", ApiMethod.PUT);
+            if (ride == null) return null;
             TkCtx.Db.Write(() =>
             {
                 _ = TkCtx.Db.Add(ride, update: true);

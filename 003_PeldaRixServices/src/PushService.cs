@@ -52,13 +52,19 @@ namespace PeldaRix.Services
                     TaskCompletionSource<bool> logoutAwaiter = new TaskCompletionSource<bool>();
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        var msg = "Le système nécessite une déconexion de votre compte.";
-                        await TkPage.DisplayAlert("Déconnexion demandée", msg, "OK");
-                        TkEvents.Logout();
-                        logoutAwaiter.SetResult(true);
+                        try
+                        {
+                            var msg = "Le système nécessite une déconexion de votre compte.";
+                            await TkPage.DisplayAlert("Déconnexion demandée", msg, "OK");
+                            TkEvents.Logout();
+                            logoutAwaiter.SetResult(true);
+                        }
+                        catch (Exception e)
+                        {
+                            // A failed step ends the wait too, so the lock is released.
+                            logoutAwaiter.SetException(e);
+                        }
                     });
-                    // If the main-thread action throws, the result is never set and the lock is
-                    // never released.
                     await logoutAwaiter.Task;
                 }
                 else if (dto.ExecCode == "a:ForcePurge")
@@ -66,14 +72,22 @@ namespace PeldaRix.Services
                     TaskCompletionSource<bool> purgeDataAwaiter = new TaskCompletionSource<bool>();
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        var msg = "\nLe système nécessite un rafraîchissement complet de vos données.";
-                        await TkPage.DisplayAlert("Action nécessaire", msg, "OK");
-                        TkEvents.SetLoadingPage();
-                        // The database is uploaded before it is purged so the server gets the data
-                        // before it is removed.
-                        await TkCtx.CommonService.UploadLocalDatabase();
-                        await TkCtx.CommonService.PurgeDatabase();
-                        purgeDataAwaiter.SetResult(true);
+                        try
+                        {
+                            var msg = "\nLe système nécessite un rafraîchissement complet de vos données.";
+                            await TkPage.DisplayAlert("Action nécessaire", msg, "OK");
+                            TkEvents.SetLoadingPage();
+                            // The database is uploaded before it is purged so the server gets the data
+                            // before it is removed.
+                            await TkCtx.CommonService.UploadLocalDatabase();
+                            await TkCtx.CommonService.PurgeDatabase();
+                            purgeDataAwaiter.SetResult(true);
+                        }
+                        catch (Exception e)
+                        {
+                            // A failed step ends the wait too, so the lock is released.
+                            purgeDataAwaiter.SetException(e);
+                        }
                     });
                     await purgeDataAwaiter.Task;
                 }
@@ -82,11 +96,19 @@ namespace PeldaRix.Services
                     TaskCompletionSource<bool> uploadDatabaseAwaiter = new TaskCompletionSource<bool>();
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        var msg = "\nLe système nécessite une opération de maintenance.";
-                        await TkPage.DisplayAlert("Action nécessaire", msg, "OK");
-                        TkEvents.SetLoadingPage();
-                        await TkCtx.CommonService.UploadLocalDatabase();
-                        uploadDatabaseAwaiter.SetResult(true);
+                        try
+                        {
+                            var msg = "\nLe système nécessite une opération de maintenance.";
+                            await TkPage.DisplayAlert("Action nécessaire", msg, "OK");
+                            TkEvents.SetLoadingPage();
+                            await TkCtx.CommonService.UploadLocalDatabase();
+                            uploadDatabaseAwaiter.SetResult(true);
+                        }
+                        catch (Exception e)
+                        {
+                            // A failed step ends the wait too, so the lock is released.
+                            uploadDatabaseAwaiter.SetException(e);
+                        }
                     });
                     await uploadDatabaseAwaiter.Task;
                 }

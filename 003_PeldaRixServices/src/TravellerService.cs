@@ -178,12 +178,14 @@ namespace PeldaRix.Services
             var result = 
                 await ApiService<bool>(AuthToken + $"/travellers/promocode/{code}", ApiMethod.POST);
 
-            TkCtx.Db.Write(() =>
+            // Stored only once the server accepts the code; a code already cached is updated.
+            if (result)
             {
-                // Stored even when the server rejects the code; update set to false, so adding a
-                // code already cached throws.
-                TkCtx.Db.Add(new PromoCodeDto { Code = code }, false);
-            });
+                TkCtx.Db.Write(() =>
+                {
+                    TkCtx.Db.Add(new PromoCodeDto { Code = code }, true);
+                });
+            }
 
             return result;
         }

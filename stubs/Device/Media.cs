@@ -18,7 +18,7 @@ namespace Plugin.Media
 
         public bool IsTakePhotoSupported => true;
 
-        public bool IsPickPhotoSupported => true;
+        public bool IsCameraAvailable => true;
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {

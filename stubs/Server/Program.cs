@@ -23,6 +23,10 @@ if (baseUri.AbsolutePath.TrimEnd('/') is { Length: > 0 } pathBase)
     app.UseRouting();
 }
 
+// A slow network: every answer waits PELDARIX_SERVER_DELAY milliseconds.
+var delay = int.TryParse(Environment.GetEnvironmentVariable("PELDARIX_SERVER_DELAY"), out var ms) ? ms : 0;
+app.Use(async (context, next) => { await Task.Delay(delay); await next(); });
+
 var s = new Store(Path.Combine(AppContext.BaseDirectory, "Data"));
 const string Driver = "Driver", Traveller = "Traveller";
 var uploadDir = Environment.GetEnvironmentVariable("PELDARIX_SERVER_UPLOADS") ?? Path.Combine(Path.GetTempPath(), "peldarix-uploads");
