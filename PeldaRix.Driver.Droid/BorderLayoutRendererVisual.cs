@@ -77,7 +77,7 @@ namespace PeldaRix.Driver.Droid
             Path clipPath = new Path();
             // The clip radius is the corner radius less the thickest padding in pixels, so it
             // shrinks as the padding grows.
-            float radius = (float)br.Element.CornerRadius - (float)((Android.Views.View)br).Context.ToPixels(br.Element.Padding.ThickestSide());
+            float radius = (float)br.Element.CornerRadius - br.Context.ToPixels(br.Element.Padding.ThickestSide());
 
             int w = br.Width;
             int h = br.Height;

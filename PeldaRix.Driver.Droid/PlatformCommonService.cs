@@ -250,8 +250,8 @@ namespace PeldaRix.Driver.Droid
         public override async Task CheckSettings()
         {
             AContext appContext = MainActivity.TkAppContext;
-            var batteryParam = appContext.GetSystemService(Context.PowerService) as PowerManager;
-            if (!batteryParam.IsIgnoringBatteryOptimizations(appContext.PackageName))
+            var powerManager = appContext.GetSystemService(Context.PowerService) as PowerManager;
+            if (!powerManager.IsIgnoringBatteryOptimizations(appContext.PackageName))
             {
                 // A stored SettingsDto with code "BatteryOptimization" records that the driver
                 // chose "Plus tard" and should not be asked again.
@@ -290,8 +290,8 @@ namespace PeldaRix.Driver.Droid
                 return;
             }
 
-            var dataParam = appContext.GetSystemService(Context.ConnectivityService) as ConnectivityManager;
-            if (dataParam.RestrictBackgroundStatus == RestrictBackgroundStatus.Enabled)
+            var connectivityManager = appContext.GetSystemService(Context.ConnectivityService) as ConnectivityManager;
+            if (connectivityManager.RestrictBackgroundStatus == RestrictBackgroundStatus.Enabled)
             {
                 var dataUserAuth = await TkPage.DisplayAlert("Restriction de données", "Solvavan a besoin de désactiver la restriction de donnée de l'économiseur. Souhaitez vous l'autoriser ?", "Oui", "Non");
                 if (dataUserAuth)

@@ -28,10 +28,10 @@ namespace PeldaRix.Driver.Droid
             {
                 // The cast throws if this renderer is attached to an Editor that is not a
                 // TkEditor.
-                TkEditor entry = (TkEditor)Element;
+                TkEditor editor = (TkEditor)Element;
 
                 // Any other alignment value leaves the native gravity untouched.
-                switch (entry.TextAlignment)
+                switch (editor.TextAlignment)
                 {
                     case CustomTextAlignment.Center:
                         Control.Gravity = GravityFlags.CenterHorizontal | GravityFlags.CenterVertical;

@@ -22,9 +22,9 @@ namespace PeldaRix.Driver.Droid
             if (Control != null && Element != null)
             {
                 // The cast assumes this renderer is only registered for TkPicker.
-                TkPicker entry = (TkPicker)Element;
+                TkPicker picker = (TkPicker)Element;
 
-                switch (entry.TextAlignment)
+                switch (picker.TextAlignment)
                 {
                     case CustomTextAlignment.Center:
                         Control.Gravity = GravityFlags.CenterHorizontal | GravityFlags.CenterVertical;
@@ -39,7 +39,7 @@ namespace PeldaRix.Driver.Droid
 
                 }
                 // Applied after alignment and whatever the alignment value is.
-                Control.SetHintTextColor(entry.PlaceholderColor.ToAndroid());
+                Control.SetHintTextColor(picker.PlaceholderColor.ToAndroid());
             }
         }
     }
