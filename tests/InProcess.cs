@@ -5,7 +5,7 @@ using PeldaRix.Services;
 namespace PeldaRix.Tests
 {
     /// <summary>
-    /// The setup shared by the tests that call 003 in-process: 003 keeps its database path, token and service
+    /// The setup shared by the tests that call PeldaRix.Services in-process: it keeps its database path, token and service
     /// instances in statics for the whole process, so there is one data folder, one traveller's platform and one
     /// server for the run.
     /// </summary>

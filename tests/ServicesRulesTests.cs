@@ -8,7 +8,7 @@ using Xunit;
 namespace PeldaRix.Tests
 {
     /// <summary>
-    /// The rules of 003 that every job runs through, in-process, on a fresh data folder (no server needed).
+    /// The rules of PeldaRix.Services that every job runs through, in-process, on a fresh data folder (no server needed).
     /// </summary>
     public class ServicesRulesTests
     {

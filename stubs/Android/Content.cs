@@ -214,6 +214,6 @@ namespace Android.Runtime
 
 namespace Android.Content.Res
 {
-    // Named only in usings by 002.
+    // Named only in usings by PeldaRix.Driver.Droid.
     internal static class NamespaceAnchor { }
 }

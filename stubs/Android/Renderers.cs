@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android: Forms.Init and FormsAppCompatActivity.LoadApplication hand over to the
-// headless platform (HeadlessPlatform); the renderer classes are plain bases for 002's renderers, which are not run.
+// headless platform (HeadlessPlatform); the renderer classes are plain bases for PeldaRix.Driver.Droid's renderers, which are not run.
 using System;
 using System.ComponentModel;
 using Android.Content;

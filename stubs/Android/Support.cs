@@ -1,4 +1,4 @@
-// Stand-in for the Android support library (Android.Support.V4), Firebase.Iid and the namespaces that 002 names
+// Stand-in for the Android support library (Android.Support.V4), Firebase.Iid and the namespaces that PeldaRix.Driver.Droid names
 // only in usings (Firebase.Messaging, Java.IO, Microsoft.WindowsAzure.MobileServices).
 using Android.App;
 using Android.Content;

@@ -1,5 +1,5 @@
 // Stand-in for Android.Views, Android.Widget, Android.Webkit and Android.Graphics: plain views and drawables that
-// keep what is set on them, enough for 002's renderers (nothing draws them).
+// keep what is set on them, enough for PeldaRix.Driver.Droid's renderers (nothing draws them).
 using System;
 using Android.Content;
 using Android.Graphics;
