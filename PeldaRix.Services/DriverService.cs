@@ -50,10 +50,10 @@ namespace PeldaRix.Services
             {
                 // First() throws if no credentials row exists; registration assumes one is already
                 // stored.
-                var pwk = TkCtx.Db.All<UserCredentialsDto>().First();
-                pwk.FirstName = dto.Firstname;
-                pwk.LastName = dto.Lastname;
-                pwk.Email = dto.Email;
+                var credentials = TkCtx.Db.All<UserCredentialsDto>().First();
+                credentials.FirstName = dto.Firstname;
+                credentials.LastName = dto.Lastname;
+                credentials.Email = dto.Email;
             });
         }
 
@@ -149,10 +149,10 @@ namespace PeldaRix.Services
                 {
                     // The server may omit document content, so the locally stored bytes of the
                     // same type are kept rather than wiped.
-                    var remote = TkCtx.Db.All<DriverDocumentDto>().Where(d => d.Type.Equals(doc.Type)).FirstOrDefault();
-                    if (remote != null && doc.Content == null)
+                    var stored = TkCtx.Db.All<DriverDocumentDto>().Where(d => d.Type.Equals(doc.Type)).FirstOrDefault();
+                    if (stored != null && doc.Content == null)
                     {
-                        doc.Content = remote.Content;
+                        doc.Content = stored.Content;
                     }
                     _ = TkCtx.Db.Add(doc, update: true);
                 }
