@@ -29,8 +29,8 @@ namespace PeldaRix.Services
         {
             // DriverEndStatement must hold a value, otherwise reading Value throws; it is sent as
             // Unix seconds in the path.
-            var timespan = ride.DriverEndStatement.Value.ToUnixTimeSeconds();
-            ApiService<bool>($"{AuthToken}/rides/driver/{ride.BusinessId}/close/{timespan}", ApiMethod.PUT);
+            var unixSeconds = ride.DriverEndStatement.Value.ToUnixTimeSeconds();
+            ApiService<bool>($"{AuthToken}/rides/driver/{ride.BusinessId}/close/{unixSeconds}", ApiMethod.PUT);
         }
 
         public async Task<bool> DriverProcessRidePayment(RideDto ride)
@@ -70,14 +70,14 @@ namespace PeldaRix.Services
         public void TravellerCancelRide(RideDto ride)
         {
             // TravellerEndStatement must be set before cancelling, otherwise reading Value throws.
-            var timespan = ride.TravellerEndStatement.Value.ToUnixTimeSeconds();
-            ApiService<bool>($"{AuthToken}/rides/traveller/{ride.BusinessId}/cancel/{timespan}", ApiMethod.PUT);
+            var unixSeconds = ride.TravellerEndStatement.Value.ToUnixTimeSeconds();
+            ApiService<bool>($"{AuthToken}/rides/traveller/{ride.BusinessId}/cancel/{unixSeconds}", ApiMethod.PUT);
         }
 
         public void TravellerRateRide(RideDto ride, RideRateDto rate)
         {
-            var timespan = ride.TravellerEndStatement.Value.ToUnixTimeSeconds();
-            ApiService<bool>($"{AuthToken}/rides/traveller/{ride.BusinessId}/rate/{timespan}", ApiMethod.POST, rate.ToApiContract());
+            var unixSeconds = ride.TravellerEndStatement.Value.ToUnixTimeSeconds();
+            ApiService<bool>($"{AuthToken}/rides/traveller/{ride.BusinessId}/rate/{unixSeconds}", ApiMethod.POST, rate.ToApiContract());
         }
 
         public async Task<RideOnboardData> GetOnboardData(string rideId)
