@@ -20,10 +20,9 @@ namespace PeldaRix.Services
         Task<bool> UploadAvatar(AvatarDto dto);
         Task<ComNPayCardAliasDto> CreateCardAlias(UserCardDto dto);
         /// <summary>
-        /// Implementations treat this value as the card reference, which is also the local lookup
-        /// key.
+        /// reference is the card alias's reference, which is also the local lookup key.
         /// </summary>
-        Task RemoveCardAlias(string truncatedNumber);
+        Task RemoveCardAlias(string reference);
         Task GetCardAlias();
         Task<bool> AddPromoCode(string code);
         Task GetPromoCode();
