@@ -1,7 +1,7 @@
 namespace PeldaRix.Services
 {
     /// <summary>
-    /// Text alignment values defined alongside the menu layout code.
+    /// Text alignment of the app's own entries, editors and pickers.
     /// </summary>
     public enum CustomTextAlignment
     {

@@ -21,7 +21,7 @@ namespace PeldaRix.Services
         void DriverCancelHail(string hailId, RideRateDto rate);
 
         /// <summary>
-        /// Returns a string after the customer is declared on board.
+        /// Returns the id of the ride that starts once the customer is declared on board, or null.
         /// </summary>
         Task<string> DeclareCustomerOnBoard(string hailId);
 
