@@ -20,7 +20,7 @@ namespace PeldaRix.Services
         Task<bool> UploadAvatar(AvatarDto dto);
         Task<ComNPayCardAliasDto> CreateCardAlias(UserCardDto dto);
         /// <summary>
-        /// reference is the card alias's reference, which is also the local lookup key.
+        /// The card alias's reference, which is also the local lookup key.
         /// </summary>
         Task RemoveCardAlias(string reference);
         Task GetCardAlias();
