@@ -27,10 +27,10 @@ namespace PeldaRix.Driver
         protected override void OnDisappearing()
         {
             // The cast throws if BindingContext was replaced after construction.
-            var tempViewModel = ((Hail02CustomerConfirmVm)BindingContext);
+            var viewModel = ((Hail02CustomerConfirmVm)BindingContext);
             // Going to the background leaves this page on top: its countdown and polling go on.
             if (TkPage.Navigation.NavigationStack.LastOrDefault() != this)
-                tempViewModel.StopTimer();
+                viewModel.StopTimer();
 
             // Undoes the block set in OnAppearing; without it, going back stays blocked after
             // leaving this screen.

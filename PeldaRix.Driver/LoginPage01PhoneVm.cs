@@ -28,10 +28,10 @@ namespace PeldaRix.Driver
                     // The loader covers only the Create call and is dismissed before either result
                     // is handled.
                     LoaderView.Pop();
-                    bool s = await TkCtx.AccountService.Create(PhoneNumber, "");
+                    bool created = await TkCtx.AccountService.Create(PhoneNumber, "");
                     LoaderView.Dismiss();
 
-                    if (!s)
+                    if (!created)
                     {
                         await TkPage.DisplayAlert("Erreur", "Une erreur est survenue, merci de vérifier vos informations.", "OK");
                         return;

@@ -91,7 +91,7 @@ namespace PeldaRix.Driver
 
                 LoaderView.Pop();
 
-                var u = new UserRegisterBasicsDto
+                var basics = new UserRegisterBasicsDto
                 {
                     Firstname = Firstname,
                     Lastname = Lastname,
@@ -99,7 +99,7 @@ namespace PeldaRix.Driver
                 };
                 // If this call throws, the loader is not dismissed and the paperwork page is not
                 // opened.
-                await TkCtx.DriverService.RegisterBasics(u);
+                await TkCtx.DriverService.RegisterBasics(basics);
                 LoaderView.Dismiss();
 
                 // The paperwork step opens only after the backend call has completed.

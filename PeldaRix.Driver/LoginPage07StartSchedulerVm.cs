@@ -371,11 +371,11 @@ namespace PeldaRix.Driver
             List<DriverStartScheduleDto> dtoList = new List<DriverStartScheduleDto>();
 
             // Counts selected days; it always equals dtoList.Count, so with Monday, Wednesday and
-            // Friday checked nb is 3 and the check passes.
-            int nb = 0;
+            // Friday checked selectedDayCount is 3 and the check passes.
+            int selectedDayCount = 0;
             if (MondaySelected)
             {
-                nb++;
+                selectedDayCount++;
                 dtoList.Add(new DriverStartScheduleDto()
                 {
                     WeekDay = "Monday",
@@ -386,7 +386,7 @@ namespace PeldaRix.Driver
 
             if (TuesdaySelected)
             {
-                nb++;
+                selectedDayCount++;
                 dtoList.Add(new DriverStartScheduleDto()
                 {
                     WeekDay = "Tuesday",
@@ -397,7 +397,7 @@ namespace PeldaRix.Driver
 
             if (WednesdaySelected)
             {
-                nb++;
+                selectedDayCount++;
                 dtoList.Add(new DriverStartScheduleDto()
                 {
                     WeekDay = "Wednesday",
@@ -408,7 +408,7 @@ namespace PeldaRix.Driver
 
             if (ThursdaySelected)
             {
-                nb++;
+                selectedDayCount++;
                 dtoList.Add(new DriverStartScheduleDto()
                 {
                     WeekDay = "Thursday",
@@ -419,7 +419,7 @@ namespace PeldaRix.Driver
 
             if (FridaySelected)
             {
-                nb++;
+                selectedDayCount++;
                 dtoList.Add(new DriverStartScheduleDto()
                 {
                     WeekDay = "Friday",
@@ -430,7 +430,7 @@ namespace PeldaRix.Driver
 
             if (SaturdaySelected)
             {
-                nb++;
+                selectedDayCount++;
                 dtoList.Add(new DriverStartScheduleDto()
                 {
                     WeekDay = "Saturday",
@@ -441,7 +441,7 @@ namespace PeldaRix.Driver
 
             if (SundaySelected)
             {
-                nb++;
+                selectedDayCount++;
                 dtoList.Add(new DriverStartScheduleDto()
                 {
                     WeekDay = "Sunday",
@@ -452,7 +452,7 @@ namespace PeldaRix.Driver
 
             // Checked before any write or server call, so a rejected selection leaves both the
             // local store and the server unchanged.
-            if (nb < 3)
+            if (selectedDayCount < 3)
             {
                 await TkPage.DisplayAlert("Erreur", "Vous devez sélectionnez au minimum 3 jours.", "OK");
                 LoaderView.Dismiss();

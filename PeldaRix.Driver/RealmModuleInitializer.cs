@@ -12,19 +12,19 @@ internal sealed class StringHashHelper
 {
     internal static uint ComputeStringHash(string s)
     {
-        uint num = 0;
+        uint hash = 0;
         if (s != null)
         {
 
-            num = 2166136261u;
+            hash = 2166136261u;
             for (int i = 0; i < s.Length; i++)
             {
                 // Multiplication overflow wraps modulo 2^32 in the default unchecked context.
-                num = ((uint)s[i] ^ num) * 16777619U;
+                hash = ((uint)s[i] ^ hash) * 16777619U;
             }
 
         }
-        return num;
+        return hash;
     }
 }
 

@@ -150,18 +150,18 @@ namespace PeldaRix.Driver
                     RideAmount = value.Substring(0, value.Length - 1);
                 }
 
-                double test;
+                double parsedAmount;
                 // Parsed amounts are clamped to the range 1 to 1000 by reassigning the property,
                 // e.g. "1500" becomes "1000" and "0.5" becomes "1".
-                if (double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out test))
+                if (double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out parsedAmount))
                 {
-                    if (test > 1000)
+                    if (parsedAmount > 1000)
                     {
                         RideAmount = "1000";
                         return;
                     }
 
-                    if (test < 1)
+                    if (parsedAmount < 1)
                     {
                         RideAmount = "1";
                         return;

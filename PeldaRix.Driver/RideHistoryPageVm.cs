@@ -173,23 +173,23 @@ namespace PeldaRix.Driver
 		private void OnUpdateFilteredList()
 		{
 			// Cancelled rides are never listed, whatever the filters.
-			var ignoreList = TkCtx.Db.All<RideDto>().Where(x => x.IsCanceled == false).OrderByDescending(x => x.TravellerStartStatement).ToList();
+			var filteredRides = TkCtx.Db.All<RideDto>().Where(x => x.IsCanceled == false).OrderByDescending(x => x.TravellerStartStatement).ToList();
 			DateTime DateStart;
 
 			var currdate = SearchDate;
 			// Uses the date part only, so rides from midnight of the chosen day are included.
 			DateStart = currdate.Date;
-			ignoreList = ignoreList.Where(x => x.TravellerStartStatement >= DateStart).OrderByDescending(x => x.TravellerStartStatement).ToList();
+			filteredRides = filteredRides.Where(x => x.TravellerStartStatement >= DateStart).OrderByDescending(x => x.TravellerStartStatement).ToList();
 			if (IsInApp == true)
 			{
-				ignoreList = ignoreList.Where(x => x.PayMethodCode == "InApp").ToList();
+				filteredRides = filteredRides.Where(x => x.PayMethodCode == "InApp").ToList();
 			}
 			else if (IsOther == true)
 			{
-				ignoreList = ignoreList.Where(x => x.PayMethodCode != "InApp").ToList();
+				filteredRides = filteredRides.Where(x => x.PayMethodCode != "InApp").ToList();
 			}
 			Rides.Clear();
-			foreach (var item in ignoreList)
+			foreach (var item in filteredRides)
 				Rides.Add(CheckRide(item));
 			NoRide = Rides.Count <= 0;
 			// Releases the lock taken by the setters that called this method.
