@@ -9,7 +9,7 @@ namespace PeldaRix.Driver
         /// where to place it. Nothing here sets a BindingContext; the command bindings below only
         /// resolve once one is set on this view or an ancestor.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreateJustificatoryView()
         {
             var proCardButton = new ImageButton()
             {

@@ -15,9 +15,9 @@ namespace PeldaRix.Driver
 		private object LoadBasicInfoView() => CreateContactTemplate().CreateContent();
 		private object LoadDriverInfoView() => CreateIdentityTemplate().CreateContent();
 		private object LoadADSInfoView() => CreateAdsLicenceView();
-		private object LoadVehicleInfoView() => LoadVehicleDataTemplate();
+		private object LoadVehicleInfoView() => CreateVehicleView();
 		private object LoadSchedulesView() => CreateStartSchedulesTemplate().CreateContent();
-		private object LoadJustificatoryView() => LoadDataTemplate();
+		private object LoadJustificatoryView() => CreateJustificatoryView();
 
 		private void InitializeComponent()
 		{

@@ -19,7 +19,7 @@ namespace PeldaRix.Driver
         /// each path string must match a property name there, or the control shows nothing and
         /// edits are lost without error.
         /// </summary>
-        private object LoadVehicleDataTemplate()
+        private object CreateVehicleView()
         {
             object borderColor;
             // A key defined on this page takes precedence; otherwise the application-wide value is

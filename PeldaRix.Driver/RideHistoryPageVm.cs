@@ -190,12 +190,12 @@ namespace PeldaRix.Driver
 			}
 			Rides.Clear();
 			foreach (var item in filteredRides)
-				Rides.Add(CheckRide(item));
+				Rides.Add(CreateRowVm(item));
 			NoRide = Rides.Count <= 0;
 			// Releases the lock taken by the setters that called this method.
 			_filterLock = false;
 		}
-		private RideHistoryRowVm CheckRide(RideDto dto)
+		private RideHistoryRowVm CreateRowVm(RideDto dto)
 		{
 			var elementVm = new RideHistoryRowVm();
 			if(dto.PayMethodCode == "CB")
