@@ -11,7 +11,7 @@ namespace PeldaRix.Driver
 		private ExpandableView BasicView, DriverView, ADSView, VehicleView, SchedulesView, JustificatoryView;
 		private Label CompteValidationLabel;
 
-		// Each section's body comes from the factory the other pieces of this class hold.
+		// Each section's body comes from the factory the other partial files of this class hold.
 		private object LoadBasicInfoView() => CreateContactTemplate().CreateContent();
 		private object LoadDriverInfoView() => CreateIdentityTemplate().CreateContent();
 		private object LoadADSInfoView() => CreateAdsLicenceView();

@@ -293,7 +293,7 @@ namespace PeldaRix.Driver
                     });
 
                     TkCtx.RideService.DriverCloseRide(ride);
-                    // The tunnel step is set to RideFeedBack before navigating, so the stored step
+                    // The tunnel step is set to RideNotation before navigating, so the stored step
                     // already points to rating.
                     DriverStatusDto.SetTunnel(HailAndRideSteps.RideNotation);
 
