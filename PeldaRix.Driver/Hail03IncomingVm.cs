@@ -38,7 +38,7 @@ namespace PeldaRix.Driver
             TakeOffAddress = hail.TakeOffAddress.ToOneLine();
             // First poll after 3000 ms, then every 3000 ms until one of the commands or a customer
             // cancel stops it.
-            _timer = (new TkTimer(TimerCallbackHandler, null, 3000, 3000));
+            _timer = new TkTimer(TimerCallbackHandler, null, 3000, 3000);
         }
 
         public Color BgColor

@@ -18,7 +18,7 @@ namespace PeldaRix.Driver
         {
 			// Throws if no hail with this id is stored, because Provider is read from the Find
 			// result without a null check.
-			if (PeldaRix.Services.TkCtx.Db.Find<HailDto>(hailId).Provider != "LeTaxi")
+			if (TkCtx.Db.Find<HailDto>(hailId).Provider != "LeTaxi")
 			{
 				BgColor = Color.FromHex("CC0000");
 			}

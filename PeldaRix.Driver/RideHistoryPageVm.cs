@@ -60,7 +60,7 @@ namespace PeldaRix.Driver
 
 			// Counts rated, non-cancelled rides against the stored total, e.g. 45 of 60 gives
 			// "75%". With a total of zero the division yields infinity or NaN, not an exception.
-			PercentText = $"{Math.Round((double)rideCount / (double)userCredentials.TotalHailHistory * 100, 0)}% des courses faites\nTotal des courses : {userCredentials.TotalHailHistory}";
+			PercentText = $"{Math.Round((double)rideCount / userCredentials.TotalHailHistory * 100, 0)}% des courses faites\nTotal des courses : {userCredentials.TotalHailHistory}";
 			#endregion
 
 			#region update rides
@@ -176,9 +176,8 @@ namespace PeldaRix.Driver
 			var filteredRides = TkCtx.Db.All<RideDto>().Where(x => x.IsCanceled == false).OrderByDescending(x => x.TravellerStartStatement).ToList();
 			DateTime DateStart;
 
-			var currdate = SearchDate;
 			// Uses the date part only, so rides from midnight of the chosen day are included.
-			DateStart = currdate.Date;
+			DateStart = SearchDate.Date;
 			filteredRides = filteredRides.Where(x => x.TravellerStartStatement >= DateStart).OrderByDescending(x => x.TravellerStartStatement).ToList();
 			if (IsInApp == true)
 			{
@@ -225,13 +224,11 @@ namespace PeldaRix.Driver
 			if (dto.TravellerStartStatement.HasValue)
 			{
 				// Shows times in the device's local time zone.
-				DateTimeOffset dateStartConvert = TimeZoneInfo.ConvertTime(dto.TravellerStartStatement.Value, TimeZoneInfo.Local);
-				elementVm.TravellerStartStatement = dateStartConvert;
+				elementVm.TravellerStartStatement = TimeZoneInfo.ConvertTime(dto.TravellerStartStatement.Value, TimeZoneInfo.Local);
 			}
 			if (dto.TravellerEndStatement.HasValue)
 			{
-				DateTimeOffset dateEndConvert = TimeZoneInfo.ConvertTime(dto.TravellerEndStatement.Value, TimeZoneInfo.Local);
-				elementVm.TravellerEndStatement = dateEndConvert;
+				elementVm.TravellerEndStatement = TimeZoneInfo.ConvertTime(dto.TravellerEndStatement.Value, TimeZoneInfo.Local);
 			}
 			elementVm.TakeOffAddress = dto.TakeOffAddress;
 			elementVm.TargetAddress = dto.TargetAddress;
