@@ -23,8 +23,8 @@ namespace PeldaRix.Driver
 			_view.OwnerTypeSelector.Items.Add("Individuel");
 			_view.OwnerTypeSelector.Items.Add("Société");
 			_view.AdsInseeEntry.TextChanged += OnAdsInseeEntryChanged;
-			var data = TkCtx.Db.All<DriverPaperworkDto>().FirstOrDefault();
-			if (data != null)
+			var paperwork = TkCtx.Db.All<DriverPaperworkDto>().FirstOrDefault();
+			if (paperwork != null)
 			{
 				LoaderView.Pop();
 				// The city lookup is awaited on the main thread, so the plain fields below are
@@ -32,8 +32,8 @@ namespace PeldaRix.Driver
 				// when no city is found.
 				Device.BeginInvokeOnMainThread(async () =>
 				{
-					if (!string.IsNullOrEmpty(data.ADSInsee)){
-						var city = await TkCtx.DriverService.GetCity(data.ADSInsee);
+					if (!string.IsNullOrEmpty(paperwork.ADSInsee)){
+						var city = await TkCtx.DriverService.GetCity(paperwork.ADSInsee);
 						SelectedADSCity = city;
 						//Forcing the entry to display the correct string
 						if (SelectedADSCity != null)
@@ -51,18 +51,18 @@ namespace PeldaRix.Driver
 					}
 					LoaderView.Dismiss();
 				});
-				ADSNumber = data.ADSNumber;
-				ProfessionalLicence = data.ProfessionalLicence;
-				LicenceOwnerName = data.LicenceOwnerName;
-				AreaNumber = data.AreaNumber;
-				VehicleLicencePlate = data.VehicleLicencePlate;
-				Doubling = data.Doubling;
+				ADSNumber = paperwork.ADSNumber;
+				ProfessionalLicence = paperwork.ProfessionalLicence;
+				LicenceOwnerName = paperwork.LicenceOwnerName;
+				AreaNumber = paperwork.AreaNumber;
+				VehicleLicencePlate = paperwork.VehicleLicencePlate;
+				Doubling = paperwork.Doubling;
 
 				//WARNING - Non relevant for MVP
 				int ownerTypeIndex = 0;
 				// An empty owner type or "individual" selects index 0; any other stored value
 				// selects "Société".
-				if (!string.IsNullOrEmpty(data.LicenceOwnerType) && data.LicenceOwnerType != "individual")
+				if (!string.IsNullOrEmpty(paperwork.LicenceOwnerType) && paperwork.LicenceOwnerType != "individual")
 				{
 					ownerTypeIndex = 1;
 				}

@@ -119,14 +119,14 @@ namespace PeldaRix.Driver
 
             Device.BeginInvokeOnMainThread(async () =>
             {
-                var data = await TkCtx.RideService.GetOnboardData(_rideId);
+                var onboardData = await TkCtx.RideService.GetOnboardData(_rideId);
                 // A slow answer can arrive after another tick (or the stop) has ended the polling.
-                if (data == null || _stopTimer)
+                if (onboardData == null || _stopTimer)
                 {
                     return;
                 }
 
-                if (data.IsCanceled)
+                if (onboardData.IsCanceled)
                 {
                     // Both are set before the alert is awaited, so later ticks return early
                     // instead of showing another alert and pushing the rating page twice.
