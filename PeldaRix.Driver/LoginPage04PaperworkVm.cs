@@ -33,8 +33,7 @@ namespace PeldaRix.Driver
 				Device.BeginInvokeOnMainThread(async () =>
 				{
 					if (!string.IsNullOrEmpty(paperwork.ADSInsee)){
-						var city = await TkCtx.DriverService.GetCity(paperwork.ADSInsee);
-						SelectedADSCity = city;
+						SelectedADSCity = await TkCtx.DriverService.GetCity(paperwork.ADSInsee);
 						//Forcing the entry to display the correct string
 						if (SelectedADSCity != null)
 						{
