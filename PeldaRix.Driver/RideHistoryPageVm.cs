@@ -60,7 +60,7 @@ namespace PeldaRix.Driver
 
 			// Counts rated, non-cancelled rides against the stored total, e.g. 45 of 60 gives
 			// "75%". With a total of zero the division yields infinity or NaN, not an exception.
-			PercentText = $"{Math.Round((double)rideCount / (double)userCredentials.TotalHailHistory * 100, 0)}% des courses faites\nTotal des courses : {userCredentials.TotalHailHistory}";
+			PercentText = $"{Math.Round((double)rideCount / userCredentials.TotalHailHistory * 100, 0)}% des courses faites\nTotal des courses : {userCredentials.TotalHailHistory}";
 			#endregion
 
 			#region update rides
@@ -173,29 +173,28 @@ namespace PeldaRix.Driver
 		private void OnUpdateFilteredList()
 		{
 			// Cancelled rides are never listed, whatever the filters.
-			var ignoreList = TkCtx.Db.All<RideDto>().Where(x => x.IsCanceled == false).OrderByDescending(x => x.TravellerStartStatement).ToList();
+			var filteredRides = TkCtx.Db.All<RideDto>().Where(x => x.IsCanceled == false).OrderByDescending(x => x.TravellerStartStatement).ToList();
 			DateTime DateStart;
 
-			var currdate = SearchDate;
 			// Uses the date part only, so rides from midnight of the chosen day are included.
-			DateStart = currdate.Date;
-			ignoreList = ignoreList.Where(x => x.TravellerStartStatement >= DateStart).OrderByDescending(x => x.TravellerStartStatement).ToList();
+			DateStart = SearchDate.Date;
+			filteredRides = filteredRides.Where(x => x.TravellerStartStatement >= DateStart).OrderByDescending(x => x.TravellerStartStatement).ToList();
 			if (IsInApp == true)
 			{
-				ignoreList = ignoreList.Where(x => x.PayMethodCode == "InApp").ToList();
+				filteredRides = filteredRides.Where(x => x.PayMethodCode == "InApp").ToList();
 			}
 			else if (IsOther == true)
 			{
-				ignoreList = ignoreList.Where(x => x.PayMethodCode != "InApp").ToList();
+				filteredRides = filteredRides.Where(x => x.PayMethodCode != "InApp").ToList();
 			}
 			Rides.Clear();
-			foreach (var item in ignoreList)
-				Rides.Add(CheckRide(item));
+			foreach (var item in filteredRides)
+				Rides.Add(CreateRowVm(item));
 			NoRide = Rides.Count <= 0;
 			// Releases the lock taken by the setters that called this method.
 			_filterLock = false;
 		}
-		private RideHistoryRowVm CheckRide(RideDto dto)
+		private RideHistoryRowVm CreateRowVm(RideDto dto)
 		{
 			var elementVm = new RideHistoryRowVm();
 			if(dto.PayMethodCode == "CB")
@@ -225,13 +224,11 @@ namespace PeldaRix.Driver
 			if (dto.TravellerStartStatement.HasValue)
 			{
 				// Shows times in the device's local time zone.
-				DateTimeOffset dateStartConvert = TimeZoneInfo.ConvertTime(dto.TravellerStartStatement.Value, TimeZoneInfo.Local);
-				elementVm.TravellerStartStatement = dateStartConvert;
+				elementVm.TravellerStartStatement = TimeZoneInfo.ConvertTime(dto.TravellerStartStatement.Value, TimeZoneInfo.Local);
 			}
 			if (dto.TravellerEndStatement.HasValue)
 			{
-				DateTimeOffset dateEndConvert = TimeZoneInfo.ConvertTime(dto.TravellerEndStatement.Value, TimeZoneInfo.Local);
-				elementVm.TravellerEndStatement = dateEndConvert;
+				elementVm.TravellerEndStatement = TimeZoneInfo.ConvertTime(dto.TravellerEndStatement.Value, TimeZoneInfo.Local);
 			}
 			elementVm.TakeOffAddress = dto.TakeOffAddress;
 			elementVm.TargetAddress = dto.TargetAddress;
